@@ -778,7 +778,7 @@ namespace App.Interop
         private bool WaitForValue( byte type, out int value, out int size )
         {
             bool result = false;
-            ItemInfo result_type;
+            global::ItemInfo result_type;
             IntPtr result_value = IntPtr.Zero;
             IntPtr result_size = IntPtr.Zero;
             uint en_code = 0;

@@ -466,19 +466,19 @@ namespace App.Interop
             // Pull every kind-64 profile out of the settings and keep its Key and Modifiers. The
             // list is then rebuilt from the files on disk. A profile whose file is gone loses its
             // hotkey, and a new file gets a fresh entry.
-            List<ProfileEntry> savedEntries = new List<ProfileEntry>();
-            for (int i = 0; i < (int)AppSettings.Profiles.Count; i++)
+            List<ItemInfo> savedEntries = new List<ItemInfo>();
+            for (int i = 0; i < (int)AppState.Shortcuts.Count; i++)
             {
-                if ((int)AppSettings.Profiles[i].Kind == 64)
+                if ((int)AppState.Shortcuts[i].Action == 64)
                 {
-                    ProfileEntry entry = new ProfileEntry((Command)64);
-                    entry.Key = AppSettings.Profiles[i].Key;
-                    entry.Modifiers = AppSettings.Profiles[i].Modifiers;
-                    entry.Name = AppSettings.Profiles[i].Name;
+                    ItemInfo entry = new ItemInfo((HotkeyAction)64);
+                    entry.Key = AppState.Shortcuts[i].Key;
+                    entry.Binding = AppState.Shortcuts[i].Binding;
+                    entry.Command = AppState.Shortcuts[i].Command;
                     savedEntries.Add(entry);
                     // i-- after RemoveAt keeps the next element from being skipped when the list
                     // shifts down.
-                    AppSettings.Profiles.RemoveAt(i);
+                    AppState.Shortcuts.RemoveAt(i);
                     i--;
                 }
             }
@@ -497,25 +497,25 @@ namespace App.Interop
                 extraItem.Text = profileName;
                 extraItem.Click += OnProfileMenuClick;
                 extraMenu.Items.Add(extraItem);
-                ProfileEntry entry = new ProfileEntry((Command)64);
-                entry.Name = profileName;
-                AppSettings.Profiles.Add(entry);
+                ItemInfo entry = new ItemInfo((HotkeyAction)64);
+                entry.Command = profileName;
+                AppState.Shortcuts.Add(entry);
             }
-            for (int i = 0; i < (int)AppSettings.Profiles.Count; i++)
+            for (int i = 0; i < (int)AppState.Shortcuts.Count; i++)
             {
-                if ((int)AppSettings.Profiles[i].Kind == 64)
+                if ((int)AppState.Shortcuts[i].Action == 64)
                 {
                     for (int k = 0; k < (int)savedEntries.Count; k++)
                     {
                         // Hotkeys are restored by exact name match. Every kind-64 profile is then
                         // registered, even one that found no saved hotkey.
-                        if (AppSettings.Profiles[i].Name == savedEntries[k].Name)
+                        if (AppState.Shortcuts[i].Command == savedEntries[k].Command)
                         {
-                            AppSettings.Profiles[i].Key = savedEntries[k].Key;
-                            AppSettings.Profiles[i].Modifiers = savedEntries[k].Modifiers;
+                            AppState.Shortcuts[i].Key = savedEntries[k].Key;
+                            AppState.Shortcuts[i].Binding = savedEntries[k].Binding;
                         }
                     }
-                    SetProfileHotkey(AppSettings.Profiles[i].Name, GetProfileHotkey(AppSettings.Profiles[i]));
+                    SetProfileHotkey(AppState.Shortcuts[i].Command, GetProfileHotkey(AppState.Shortcuts[i]));
                 }
             }
             // The item is added and removed at once, so the menu contents end unchanged. The slide
@@ -1135,9 +1135,9 @@ namespace App.Interop
         /// </summary>
         private void ClearDirtyFlags()
         {
-            for (int i = 0; i < (int)AppSettings.Profiles.Count; i++)
+            for (int i = 0; i < (int)AppState.Shortcuts.Count; i++)
             {
-                AppSettings.Profiles[i].IsDirty = false;
+                AppState.Shortcuts[i].IsDirty = false;
             }
         }
 

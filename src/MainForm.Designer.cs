@@ -1,0 +1,175 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace App.Interop
+{
+    public partial class MainForm
+    {
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            this.SuspendLayout();
+
+            // one row per monitor value: its name, its TrackBar and its number box. Rows 4 and 5
+            // show the crossed pairs of codes 24 and 26 (slider4Value with slider5).
+            this.HeaderLabel = new Label();
+            this.HeaderLabel.Location = new Point(12, 9);
+            this.HeaderLabel.Size = new Size(500, 24);
+            this.HeaderLabel.Font = new Font(this.Font, FontStyle.Bold);
+            this.Controls.Add(this.HeaderLabel);
+            this.TitleLabel = AddLabel(0, "Brightness");
+            this.DescriptionLabel = AddLabel(1, "Contrast");
+            this.StatusLabel = AddLabel(2, "Red gain");
+            this.ModeLabel = AddLabel(3, "Green gain");
+            this.SerialLabel = AddLabel(4, "Blue gain");
+            this.ModelLabel = AddLabel(5, "Red black level");
+            this.BiosLabel = AddLabel(6, "Green black level");
+            this.VendorLabel = AddLabel(7, "Blue black level");
+            this.slider1 = AddTrackBar(0);
+            this.slider2 = AddTrackBar(1);
+            this.slider3 = AddTrackBar(2);
+            this.slider5 = AddTrackBar(3);
+            this.slider4 = AddTrackBar(4);
+            this.slider6 = AddTrackBar(5);
+            this.slider7 = AddTrackBar(6);
+            this.slider8 = AddTrackBar(7);
+            this.slider1Value = AddNumeric(0);
+            this.slider2Value = AddNumeric(1);
+            this.slider3Value = AddNumeric(2);
+            this.slider4Value = AddNumeric(3);
+            this.slider5Value = AddNumeric(4);
+            this.slider6Value = AddNumeric(5);
+            this.slider7Value = AddNumeric(6);
+            this.slider8Value = AddNumeric(7);
+
+            AddLabel(8, "Colour preset");
+            this.presetComboBox = new ComboBox();
+            this.presetComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.presetComboBox.Location = new Point(150, 40 + 8 * 34);
+            this.presetComboBox.Size = new Size(280, 24);
+            this.presetComboBox.SelectedIndexChanged += new System.EventHandler(this.OnProfileIndexChanged);
+            this.Controls.Add(this.presetComboBox);
+
+            // profiles: two fixed items, then one item per profile file
+            this.CaptionMenu = new ContextMenuStrip(this.components);
+            this.CaptionMenuItem = new ToolStripMenuItem("Save profile...", null, this.OnProfileMenuClick);
+            this.slider1Separator = new ToolStripSeparator();
+            this.CaptionMenu.Items.AddRange(new ToolStripItem[] { this.CaptionMenuItem, this.slider1Separator });
+            this.saveDialog = new SaveFileDialog();
+
+            // factory resets, the codes the monitor does not list, and the web links
+            this.MainMenu = new ContextMenuStrip(this.components);
+            this.ShowDetailsMenuItem = new ToolStripMenuItem("Restore brightness and contrast", null, this.ApplyPreset);
+            this.ExtraLabelMenuItem = new ToolStripMenuItem("Restore colours", null, this.ApplyPreset);
+            this.HelpMenuItem = new ToolStripMenuItem("Restore factory defaults", null, this.ApplyPreset);
+            this.helpSeparator = new ToolStripSeparator();
+            this.aboutSeparator = new ToolStripSeparator();
+            this.homeMenuItem = new ToolStripMenuItem("Home page", null, this.HandleMenuItemClick);
+            this.forumMenuItem = new ToolStripMenuItem("Forum", null, this.HandleMenuItemClick);
+            this.feedbackMenuItem = new ToolStripMenuItem("Feedback", null, this.HandleMenuItemClick);
+            this.MainMenu.Items.AddRange(new ToolStripItem[] { this.ShowDetailsMenuItem, this.ExtraLabelMenuItem, this.HelpMenuItem, this.helpSeparator,
+                new ToolStripMenuItem("Unlisted codes", null, this.OnReportMenuClick), this.aboutSeparator, this.homeMenuItem, this.forumMenuItem, this.feedbackMenuItem });
+
+            // power modes 1 to 5
+            this.ActionMenu = new ContextMenuStrip(this.components);
+            this.EnglishMenuItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
+            this.FrenchMenuItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
+            this.GermanMenuItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
+            this.SpanishMenuItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
+            this.ActionMenuItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
+            this.ActionMenu.Items.AddRange(new ToolStripItem[] { this.EnglishMenuItem, this.FrenchMenuItem, this.GermanMenuItem, this.SpanishMenuItem, this.ActionMenuItem });
+
+            // input sources, filled from the monitor's list
+            this.HistoryMenu = new ContextMenuStrip(this.components);
+            this.HistoryMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
+            this.extraMenu2 = new ContextMenuStrip(this.components);
+            this.extraMenu2.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
+            this.extraMenu = new ContextMenuStrip(this.components);
+
+            // the window's own menu: power modes, inputs, profiles and the standby watch
+            this.listMenu = new ContextMenuStrip(this.components);
+            this.EnglishRadioItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
+            this.FrenchRadioItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
+            this.GermanRadioItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
+            this.SpanishRadioItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
+            this.LanguageRootMenuItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
+            this.listSeparator = new ToolStripSeparator();
+            this.HistoryRootMenuItem = new ToolStripMenuItem("Input");
+            this.HistoryRootMenuItem.DropDown = this.extraMenu2;
+            ToolStripMenuItem profilesMenuItem = new ToolStripMenuItem("Profiles");
+            profilesMenuItem.DropDown = this.extraMenu;
+            this.TimerEnabledMenuItem = new ToolStripMenuItem("Standby watch");
+            this.TimerEnabledMenuItem.CheckOnClick = true;
+            this.TimerEnabledMenuItem.CheckedChanged += (sender, e) => this.RefreshTimer.Enabled = this.TimerEnabledMenuItem.Checked;
+            this.listMenu.Items.AddRange(new ToolStripItem[] { this.EnglishRadioItem, this.FrenchRadioItem, this.GermanRadioItem, this.SpanishRadioItem,
+                this.LanguageRootMenuItem, this.listSeparator, this.HistoryRootMenuItem, profilesMenuItem, this.TimerEnabledMenuItem });
+            this.ContextMenuStrip = this.listMenu;
+
+            // settings that the settings file keeps
+            this.ShowLogMenuItem = new ToolStripMenuItem();
+            this.StartupEnabledMenuItem = new ToolStripMenuItem();
+            this.StartupDisabledMenuItem = new ToolStripMenuItem();
+            this.AutoRefreshMenuItem = new ToolStripMenuItem();
+            this.ClearHistoryMenuItem = new ToolStripMenuItem();
+
+            this.RefreshTimer = new Timer(this.components);
+            this.RefreshTimer.Interval = 2000;
+            this.RefreshTimer.Tick += new System.EventHandler(this.SyncToggleState);
+
+            this.LeftSlide = AddDropDownButton(0, "Profiles", this.CaptionMenu);
+            this.CenterSlide = AddDropDownButton(1, "Power", this.ActionMenu);
+            this.TopSlide = AddDropDownButton(2, "Resets and links", this.MainMenu);
+            this.RightSlide = AddDropDownButton(3, "Input", this.HistoryMenu);
+
+            this.ClientSize = new Size(524, 40 + 9 * 34 + 50);
+            this.FormBorderStyle = FormBorderStyle.FixedSingle;
+            this.MaximizeBox = false;
+            this.Text = Application.ProductName;
+            this.ResumeLayout(false);
+        }
+
+        private Label AddLabel(int row, string text)
+        {
+            Label label = new Label();
+            label.Text = text;
+            label.Location = new Point(12, 44 + row * 34);
+            label.Size = new Size(135, 20);
+            this.Controls.Add(label);
+            return label;
+        }
+
+        private TrackBar AddTrackBar(int row)
+        {
+            TrackBar track = new TrackBar();
+            track.AutoSize = false;
+            track.TickStyle = TickStyle.None;
+            track.Location = new Point(150, 40 + row * 34);
+            track.Size = new Size(280, 28);
+            track.ValueChanged += new System.EventHandler(this.TrackValueChanged);
+            this.Controls.Add(track);
+            return track;
+        }
+
+        private NumericUpDown AddNumeric(int row)
+        {
+            NumericUpDown numeric = new NumericUpDown();
+            numeric.Location = new Point(440, 42 + row * 34);
+            numeric.Size = new Size(72, 22);
+            numeric.ValueChanged += new System.EventHandler(this.NumericValueChanged);
+            this.Controls.Add(numeric);
+            return numeric;
+        }
+
+        private DropDownButton AddDropDownButton(int column, string text, ContextMenuStrip menu)
+        {
+            DropDownButton button = new DropDownButton();
+            button.Text = text;
+            button.Location = new Point(12 + column * 127, 40 + 9 * 34 + 10);
+            button.Size = new Size(120, 28);
+            button.ContextMenuStrip = menu;
+            button.Offset = new Point(0, button.Height);
+            this.Controls.Add(button);
+            return button;
+        }
+    }
+}
