@@ -18,6 +18,11 @@ namespace App.Interop.Tests
     {
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "app-interop-tests-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>
+        /// Application.ProductName as the program's own code sees it.
+        /// </summary>
+        public static readonly string ProductName = ((AssemblyProductAttribute)typeof(MainForm).Assembly.GetCustomAttributes(typeof(AssemblyProductAttribute), false)[0]).Product;
+
         static FormAccess()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
