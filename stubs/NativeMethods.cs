@@ -1,11 +1,10 @@
 // Stand-in for the Windows monitor API (MonitorFromWindow in user32, the physical-monitor and
 // VCP calls of dxva2) and for one monitor behind it. The monitor keeps a table of codes with
 // current and maximum values, answers reads from it, stores writes, refuses codes it lacks and
-// reports a capability string built from that table.
+// reports a capability string built from that table with the program's own hidden tokens.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.Text;
 
 namespace App.Interop
 {
@@ -47,6 +46,7 @@ namespace App.Interop
     {
         public static readonly IntPtr Display = new IntPtr(0x10001);
         public static string Description = "Stand-in monitor";
+        public static string Model = "STANDIN";
         public static readonly SortedDictionary<byte, MonitorCode> Codes = new SortedDictionary<byte, MonitorCode>
         {
             { 0x04, new MonitorCode(0, 1) },
@@ -62,7 +62,8 @@ namespace App.Interop
             { 0x6C, new MonitorCode(50, 100) },
             { 0x6E, new MonitorCode(50, 100) },
             { 0x70, new MonitorCode(50, 100) },
-            { 0xD6, new MonitorCode(0x01, 0x05, 0x01, 0x04, 0x05) }
+            { 0xD6, new MonitorCode(0x01, 0x05, 0x01, 0x04, 0x05) },
+            { 0xE0, new MonitorCode(3, 10) }
         };
         private static readonly List<IntPtr> openHandles = new List<IntPtr>();
         private static int lastHandle = 0x20000;
@@ -149,11 +150,18 @@ namespace App.Interop
         }
 
         /// <summary>
-        /// The monitor's capability string, built from its table of codes.
+        /// The monitor's capability string, written with the program's own hidden tokens: the
+        /// model marker, the open token, the model and the close token, then the command-list
+        /// marker and the open token, the codes joined by the separator, each with its values
+        /// between open and close, and a final close. Maker-range codes (0xE0 and up) are
+        /// answered but not listed.
         /// </summary>
         public static bool ReadCapabilities(IntPtr monitor, out string capabilities)
         {
-            StringBuilder vcp = new StringBuilder();
+            string open = ByteText.Decode(new byte[]{5, 0});
+            string close = ByteText.Decode(new byte[]{5, 4});
+            string separator = ByteText.Decode(new byte[]{4, 0});
+            List<string> codes = new List<string>();
             capabilities = "";
             if (!openHandles.Contains(monitor))
             {
@@ -161,13 +169,19 @@ namespace App.Interop
             }
             foreach (KeyValuePair<byte, MonitorCode> code in Codes)
             {
-                vcp.Append(vcp.Length == 0 ? "" : " ").Append(code.Key.ToString("X2"));
+                if (code.Key >= 0xE0)
+                {
+                    continue;
+                }
+                string text = code.Key.ToString("X2");
                 if (code.Value.Values != null)
                 {
-                    vcp.Append("(").Append(string.Join(" ", Array.ConvertAll(code.Value.Values, v => v.ToString("X2")))).Append(")");
+                    text += open + string.Join(separator, Array.ConvertAll(code.Value.Values, v => v.ToString("X2"))) + close;
                 }
+                codes.Add(text);
             }
-            capabilities = "(prot(monitor)type(lcd)model(STANDIN)cmds(01 02 03 0C F3)vcp(" + vcp + ")mccs_ver(2.2))";
+            capabilities = ByteText.Decode(new byte[]{13, 21, 23, 22, 8, 25, 11, 12, 5, 0}) + open + Model + close
+                + ByteText.Decode(new byte[]{14, 25, 17, 23, 0, 10, 0}) + open + string.Join(separator, codes) + close;
             return true;
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -41,24 +40,6 @@ namespace App.Interop.Tests
         public static void Set(MainForm form, string name, object value)
         {
             typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, value);
-        }
-
-        /// <summary>
-        /// Puts parsed commands into commandEntries[0], as ParseSlot would, and runs
-        /// ApplyDeviceState(0) on them.
-        /// </summary>
-        public static void Apply(MainForm form, params CommandAction[] commands)
-        {
-            Get<List<CommandEntry>>(form, "commandEntries")[0].Commands = new List<CommandAction>(commands);
-            Call(form, "ApplyDeviceState", 0);
-        }
-
-        public static CommandAction Command(byte code, params int[] values)
-        {
-            CommandAction command = new CommandAction();
-            command.Code = code;
-            command.Values = new List<int>(values);
-            return command;
         }
 
         public static object Call(MainForm form, string name, params object[] args)

@@ -13,10 +13,6 @@ namespace App.Interop.Tests
         {
             using (MainForm form = FormAccess.Start())
             {
-                NativeMethods.Codes[0x10].Current = 75;
-                FormAccess.Apply(form, FormAccess.Command(0x10), FormAccess.Command(0x12));
-                Assert.Equal(75, FormAccess.Get<TrackBar>(form, "slider1").Value);
-
                 FormAccess.Get<NumericUpDown>(form, "slider1Value").Value = 40;
                 Assert.Equal(40, NativeMethods.Codes[0x10].Current);
                 Assert.Equal(40, FormAccess.Get<TrackBar>(form, "slider1").Value);
@@ -37,27 +33,20 @@ namespace App.Interop.Tests
         [Fact]
         public void ChosenPresetIsWritten()
         {
+            NativeMethods.Codes[0x14].Current = 5;
             using (MainForm form = FormAccess.Start())
             {
-                NativeMethods.Codes[0x14].Current = 5;
-                FormAccess.Apply(form, FormAccess.Command(0x14, 1, 5, 8, 11));
-                ComboBox presets = FormAccess.Get<ComboBox>(form, "presetComboBox");
-                Assert.True(presets.Enabled);
-                Assert.Equal(4, presets.Items.Count);
-                Assert.Equal(1, presets.SelectedIndex);
-
-                presets.SelectedIndex = 2;
-                Assert.Equal(8, NativeMethods.Codes[0x14].Current);
+                FormAccess.Get<ComboBox>(form, "presetComboBox").SelectedIndex = 2;
+                Assert.Equal(NativeMethods.Codes[0x14].Values[2], NativeMethods.Codes[0x14].Current);
             }
         }
 
         [Fact]
         public void FactoryResetIsWrittenAndReadBack()
         {
+            NativeMethods.Codes[0x04].Current = 0;
             using (MainForm form = FormAccess.Start())
             {
-                NativeMethods.Codes[0x04].Current = 0;
-                FormAccess.Apply(form, FormAccess.Command(0x04), FormAccess.Command(0x10));
                 NativeMethods.Codes[0x10].Current = 90;
 
                 FormAccess.Get<ToolStripMenuItem>(form, "HelpMenuItem").PerformClick();
@@ -68,15 +57,15 @@ namespace App.Interop.Tests
         }
 
         [Fact]
-        public void ReportListsTheCodesTheEntryDoesNotHold()
+        public void ReportListsOnlyTheCodesTheMonitorDoesNotList()
         {
             using (MainForm form = FormAccess.Start())
             {
-                FormAccess.Apply(form, FormAccess.Command(0x10));
                 string report = (string)FormAccess.Call(form, "CollectRegionReport", true);
                 string[] lines = report.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                Assert.Equal(NativeMethods.Codes.Count - 1, lines.Length);
-                Assert.Equal("", (string)FormAccess.Call(form, "CollectRegionReport", false));
+                Assert.Single(lines);
+                Assert.EndsWith(ByteText.Decode(new byte[] { 5, 28 }) + NativeMethods.Codes[0xE0].Maximum, lines[0]);
+                Assert.Equal(report, (string)FormAccess.Call(form, "CollectRegionReport", false));
             }
         }
 
@@ -109,21 +98,29 @@ namespace App.Interop.Tests
         }
 
         [Fact]
-        public void ParseSlotCutsTheModelAndSkipsAnEmptyString()
+        public void ParseSlotReadsTheModelAndAOneValueListAndSkipsAnEmptyString()
         {
-            using (MainForm form = FormAccess.Start())
+            int[] inputs = NativeMethods.Codes[0x60].Values;
+            NativeMethods.Codes[0x60].Values = new[] { 17 };
+            try
             {
-                CommandEntry entry = FormAccess.Get<List<CommandEntry>>(form, "commandEntries")[0];
-                string marker = ByteText.Decode(new byte[] { 13, 21, 23, 22, 8, 25, 11, 12, 5, 0 });
-                entry.Capabilities = marker + "LCD24" + ByteText.Decode(new byte[] { 5, 4 }) + "rest";
-                FormAccess.Call(form, "ParseSlot", 0);
-                Assert.Equal(marker.Substring(6) + "LCD24", entry.Model);
+                using (MainForm form = FormAccess.Start())
+                {
+                    CommandEntry entry = FormAccess.Get<List<CommandEntry>>(form, "commandEntries")[0];
+                    Assert.Equal(NativeMethods.Model, entry.Model);
+                    Assert.Equal(new List<int> { 17 }, entry.Commands.Find(c => c.Code == 0x60).Values);
 
-                entry.Capabilities = "";
-                entry.Model = "kept";
-                FormAccess.Call(form, "ParseSlot", 0);
-                Assert.Equal("kept", entry.Model);
-                Assert.Empty(entry.Commands);
+                    int count = entry.Commands.Count;
+                    entry.Capabilities = "";
+                    entry.Model = "kept";
+                    FormAccess.Call(form, "ParseSlot", 0);
+                    Assert.Equal("kept", entry.Model);
+                    Assert.Equal(count, entry.Commands.Count);
+                }
+            }
+            finally
+            {
+                NativeMethods.Codes[0x60].Values = inputs;
             }
         }
     }

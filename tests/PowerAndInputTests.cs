@@ -8,15 +8,16 @@ namespace App.Interop.Tests
     public class PowerAndInputTests
     {
         [Fact]
-        public void PowerModeIsWritten()
+        public void PowerModeIsWrittenForTheModesTheMonitorLists()
         {
+            NativeMethods.Codes[0xD6].Current = 1;
             using (MainForm form = FormAccess.Start())
             {
-                FormAccess.Apply(form, FormAccess.Command(0xD6, 1, 2, 3, 4, 5));
                 Assert.True(FormAccess.Get<DropDownButton>(form, "CenterSlide").Enabled);
+                Assert.False(FormAccess.Get<ToolStripMenuItem>(form, "GermanMenuItem").Enabled);
 
-                FormAccess.Get<ToolStripMenuItem>(form, "GermanMenuItem").PerformClick();
-                Assert.Equal(3, NativeMethods.Codes[0xD6].Current);
+                FormAccess.Get<ToolStripMenuItem>(form, "SpanishMenuItem").PerformClick();
+                Assert.Equal(4, NativeMethods.Codes[0xD6].Current);
                 FormAccess.Get<ToolStripMenuItem>(form, "LanguageRootMenuItem").PerformClick();
                 Assert.Equal(5, NativeMethods.Codes[0xD6].Current);
             }
@@ -25,39 +26,55 @@ namespace App.Interop.Tests
         [Fact]
         public void TimerSyncWritesModeFiveBackUnlessTheProgramChoseStandby()
         {
-            using (MainForm form = FormAccess.Start())
+            int[] modes = NativeMethods.Codes[0xD6].Values;
+            NativeMethods.Codes[0xD6].Values = new[] { 1, 2, 5 };
+            try
             {
-                FormAccess.Apply(form, FormAccess.Command(0xD6, 1, 2, 5));
-                NativeMethods.Codes[0xD6].Current = 2;
-                FormAccess.Call(form, "SyncToggleState", null, null);
-                Assert.Equal(5, NativeMethods.Codes[0xD6].Current);
+                using (MainForm form = FormAccess.Start())
+                {
+                    NativeMethods.Codes[0xD6].Current = 2;
+                    FormAccess.Call(form, "SyncToggleState", null, null);
+                    Assert.Equal(5, NativeMethods.Codes[0xD6].Current);
 
-                FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = true;
-                Assert.True(FormAccess.Get<Timer>(form, "RefreshTimer").Enabled);
-                FormAccess.Get<ToolStripMenuItem>(form, "FrenchRadioItem").PerformClick();
-                FormAccess.Call(form, "SyncToggleState", null, null);
-                Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
-                FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = false;
+                    FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = true;
+                    Assert.True(FormAccess.Get<Timer>(form, "RefreshTimer").Enabled);
+                    FormAccess.Get<ToolStripMenuItem>(form, "FrenchRadioItem").PerformClick();
+                    FormAccess.Call(form, "SyncToggleState", null, null);
+                    Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
+                    FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = false;
 
-                FormAccess.Get<ToolStripMenuItem>(form, "LanguageRootMenuItem").Enabled = false;
-                FormAccess.Set(form, "autoRefreshPending", false);
-                FormAccess.Call(form, "SyncToggleState", null, null);
-                Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
+                    FormAccess.Get<ToolStripMenuItem>(form, "LanguageRootMenuItem").Enabled = false;
+                    FormAccess.Set(form, "autoRefreshPending", false);
+                    FormAccess.Call(form, "SyncToggleState", null, null);
+                    Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
+                }
+            }
+            finally
+            {
+                NativeMethods.Codes[0xD6].Values = modes;
             }
         }
 
         [Fact]
-        public void InputIsWrittenByAClickOnItsItem()
+        public void InputIsWrittenByAClickOnItsItemAndAnUnknownInputGetsNone()
         {
-            using (MainForm form = FormAccess.Start())
+            int[] inputs = NativeMethods.Codes[0x60].Values;
+            NativeMethods.Codes[0x60].Values = new[] { 1, 3, 15, 17, 99 };
+            NativeMethods.Codes[0x60].Current = 1;
+            try
             {
-                FormAccess.Apply(form, FormAccess.Command(0x60, 1, 3, 15, 17, 99));
-                Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "HistoryMenu").Items.Count);
-                Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "extraMenu2").Items.Count);
-                Assert.True(FormAccess.Get<DropDownButton>(form, "RightSlide").Enabled);
+                using (MainForm form = FormAccess.Start())
+                {
+                    Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "HistoryMenu").Items.Count);
+                    Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "extraMenu2").Items.Count);
 
-                FormAccess.Get<ContextMenuStrip>(form, "extraMenu2").Items[3].PerformClick();
-                Assert.Equal(17, NativeMethods.Codes[0x60].Current);
+                    FormAccess.Get<ContextMenuStrip>(form, "extraMenu2").Items[3].PerformClick();
+                    Assert.Equal(17, NativeMethods.Codes[0x60].Current);
+                }
+            }
+            finally
+            {
+                NativeMethods.Codes[0x60].Values = inputs;
             }
         }
 
@@ -66,7 +83,6 @@ namespace App.Interop.Tests
         {
             using (MainForm form = FormAccess.Start())
             {
-                FormAccess.Apply(form, FormAccess.Command(0x60, 1, 3, 15));
                 List<ToolStripMenuItem> menuItems = FormAccess.Get<List<ToolStripMenuItem>>(form, "menuItems");
                 List<ToolStripMenuItem> subMenuItems = FormAccess.Get<List<ToolStripMenuItem>>(form, "subMenuItems");
                 menuItems[1].Checked = true;

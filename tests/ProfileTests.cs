@@ -42,7 +42,6 @@ namespace App.Interop.Tests
         {
             using (MainForm form = FormAccess.Start())
             {
-                FormAccess.Apply(form, FormAccess.Command(0x60, 1, 17));
                 ItemInfo hdmi = (ItemInfo)FormAccess.Call(form, "FindShortcut", HotkeyAction.InputHdmi1);
                 hdmi.Key = Keys.F9;
                 hdmi.Binding = BindingMode.Control | BindingMode.Alt;
