@@ -22,14 +22,6 @@ namespace App.Interop
         public string Model = "";
         public string Description = "";
         public List<CommandAction> Commands = new List<CommandAction>();
-
-        /// <summary>
-        /// The parsed commands under the name that MainForm.4.cs reads them by.
-        /// </summary>
-        public List<CommandAction> Entries
-        {
-            get { return Commands; }
-        }
     }
 
     /// <summary>

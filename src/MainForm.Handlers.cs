@@ -13,7 +13,7 @@ namespace App.Interop
     {
         /// <summary>
         /// Lists each address that OpenItem accepts but that has no matching Code in
-        /// commandEntries[0].Entries. Each line holds the address and the two integers the native
+        /// commandEntries[0].Commands. Each line holds the address and the two integers the native
         /// call wrote. Returns an empty string when every accepted address is already known.
         /// </summary>
         private string CollectRegionReport(bool fullRange)
@@ -43,9 +43,9 @@ namespace App.Interop
                         // success is reused: it now means "address is already a known entry", so
                         // only unknown addresses reach the report.
                         success = false;
-                        for (int i = 0; i < (int)commandEntries[0].Entries.Count; i++)
+                        for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
                         {
-                            if ((byte)commandEntries[0].Entries[i].Code == address)
+                            if ((byte)commandEntries[0].Commands[i].Code == address)
                             {
                                 success = true;
                                 break;
@@ -53,7 +53,7 @@ namespace App.Interop
                         }
                         if (!success)
                         {
-                            buffer.AppendLine(address.ToString(StringDecoder.Decode(new byte[] { 11, 0, 25, 0 })) + StringDecoder.Decode(new byte[] { 7, 8, 16, 0 }) + Marshal.ReadInt32(outNum) + StringDecoder.Decode(new byte[] { 5, 28 }) + Marshal.ReadInt32(valueType));
+                            buffer.AppendLine(address.ToString(ByteText.Decode(new byte[] { 11, 0, 25, 0 })) + ByteText.Decode(new byte[] { 7, 8, 16, 0 }) + Marshal.ReadInt32(outNum) + ByteText.Decode(new byte[] { 5, 28 }) + Marshal.ReadInt32(valueType));
                         }
                     }
                     // Stop after 255 before incrementing, because a byte at 255 wraps to 0 and the
@@ -145,15 +145,15 @@ namespace App.Interop
                 WaitForWrite(20, profileValue);
                 // A preset whose name contains the marker enables codes 22, 24 and 26 and loads
                 // their current device values. Any other preset zeroes and disables them.
-                if (profileName.Contains(StringDecoder.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
+                if (profileName.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
                 {
                     bool isOK = false;
                     NumericUpDown numeric = null;
                     TrackBar track = null;
                     Int32 minValue = 0;
-                    for (int i = 0; i < (int)commandEntries[0].Entries.Count; i++)
+                    for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
                     {
-                        switch ((byte)commandEntries[0].Entries[i].Code)
+                        switch ((byte)commandEntries[0].Commands[i].Code)
                         {
                             // Code 24 pairs slider4Value with slider5, and code 26 pairs
                             // slider5Value with slider4. NumericValueChanged, TrackValueChanged,
@@ -173,7 +173,7 @@ namespace App.Interop
                         }
                         if (track != null)
                         {
-                            isOK = WaitForValue((byte)commandEntries[0].Entries[i].Code, out profileValue, out minValue);
+                            isOK = WaitForValue((byte)commandEntries[0].Commands[i].Code, out profileValue, out minValue);
                             if (isOK == true)
                             {
                                 numeric.Enabled = true;
@@ -387,18 +387,18 @@ namespace App.Interop
             name = "";
             if (entryIndex == -1)
             {
-                for (int k = 0; k < (int)commandEntries[0].Entries.Count; k++)
+                for (int k = 0; k < (int)commandEntries[0].Commands.Count; k++)
                 {
-                    if ((byte)commandEntries[0].Entries[k].Code == 20)
+                    if ((byte)commandEntries[0].Commands[k].Code == 20)
                     {
                         entryIndex = k;
                         break;
                     }
                 }
             }
-            for (int k = 0; k < (int)commandEntries[0].Entries[entryIndex].Values.Count; k++)
+            for (int k = 0; k < (int)commandEntries[0].Commands[entryIndex].Values.Count; k++)
             {
-                if (commandEntries[0].Entries[entryIndex].Values[k] == value)
+                if (commandEntries[0].Commands[entryIndex].Values[k] == value)
                 {
                     index = k;
                     name = presetComboBox.Items[k].ToString();
@@ -414,35 +414,35 @@ namespace App.Interop
         {
             if (entryIndex == -1)
             {
-                for (int k = 0; k < (int)commandEntries[0].Entries.Count; k++)
+                for (int k = 0; k < (int)commandEntries[0].Commands.Count; k++)
                 {
-                    if ((byte)commandEntries[0].Entries[k].Code == 20)
+                    if ((byte)commandEntries[0].Commands[k].Code == 20)
                     {
                         entryIndex = k;
                         break;
                     }
                 }
             }
-            value = commandEntries[0].Entries[entryIndex].Values[position];
+            value = commandEntries[0].Commands[entryIndex].Values[position];
             name = presetComboBox.Items[position].ToString();
         }
         private void RebuildProfileMenus()
         {
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName + StringDecoder.Decode(new byte[] { 11, 17, 8, 7, 4, 25, 11, 19, 12, 21, 26, 7, 6 }));
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName + ByteText.Decode(new byte[] { 11, 17, 8, 7, 4, 25, 11, 19, 12, 21, 26, 7, 6 }));
             // The migration below runs only when the per-user folder is first created. It copies
             // files from a folder under the startup path and then deletes that folder. Because the
             // target folder is new, File.Copy finds no existing files to collide with.
             if (Directory.Exists(folder) == false)
             {
                 Directory.CreateDirectory(folder);
-                if (Directory.Exists(Path.Combine(Application.StartupPath, StringDecoder.Decode(new byte[] { 10, 1, 25, 6, 10, 28, 27, 5, 14, 17, 25, 16 }))) == true)
+                if (Directory.Exists(Path.Combine(Application.StartupPath, ByteText.Decode(new byte[] { 10, 1, 25, 6, 10, 28, 27, 5, 14, 17, 25, 16 }))) == true)
                 {
-                    string[] files = Directory.GetFiles(Path.Combine(Application.StartupPath, StringDecoder.Decode(new byte[] { 10, 1, 25, 6, 10, 28, 27, 5, 14, 17, 25, 21, 24 })), StringDecoder.Decode(new byte[] { 5, 8, 23, 2, 20 }), SearchOption.TopDirectoryOnly);
+                    string[] files = Directory.GetFiles(Path.Combine(Application.StartupPath, ByteText.Decode(new byte[] { 10, 1, 25, 6, 10, 28, 27, 5, 14, 17, 25, 21, 24 })), ByteText.Decode(new byte[] { 5, 8, 23, 2, 20 }), SearchOption.TopDirectoryOnly);
                     for (int i = 0; i < files.Length; i++)
                     {
                         System.IO.File.Copy(files[i], Path.Combine(folder, Path.GetFileName(files[i])));
                     }
-                    Directory.Delete(Path.Combine(Application.StartupPath, StringDecoder.Decode(new byte[] { 10, 1, 25, 6, 10, 28, 27, 5, 14, 17, 25, 16 })), true);
+                    Directory.Delete(Path.Combine(Application.StartupPath, ByteText.Decode(new byte[] { 10, 1, 25, 6, 10, 28, 27, 5, 14, 17, 25, 16 })), true);
                 }
             }
             // Removes items from the end down to index 2, so the first two CaptionMenu entries
@@ -538,7 +538,7 @@ namespace App.Interop
             this.Update();
             if (sender == CaptionMenuItem)
             {
-                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName + StringDecoder.Decode(new byte[] { 11, 17, 8, 7, 4, 25, 11, 19, 12, 21, 26, 7, 6 }));
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName + ByteText.Decode(new byte[] { 11, 17, 8, 7, 4, 25, 11, 19, 12, 21, 26, 7, 6 }));
                 saveDialog.InitialDirectory = folder;
                 saveDialog.FileName = "";
                 if (saveDialog.ShowDialog() == DialogResult.OK)
@@ -556,69 +556,69 @@ namespace App.Interop
         private void SaveProfile(string path)
         {
             StringBuilder xml = new StringBuilder();
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 31, 23, 16, 27, 11, 12, 4, 1, 27, 6, 10, 28, 19, 19, 13, 5, 23, 22, 28, 15, 9, 2, 6, 4, 23, 3, 0, 8, 17, 31, 7, 24 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 24, 7, 4, 25, 11, 19, 12, 21, 26, 3, 28 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 22, 7, 10, 27, 11, 9, 13, 25, 16, 22, 28, 24, 27, 5, 7, 24 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 31, 23, 16, 27, 11, 12, 4, 1, 27, 6, 10, 28, 19, 19, 13, 5, 23, 22, 28, 15, 9, 2, 6, 4, 23, 3, 0, 8, 17, 31, 7, 24 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 24, 7, 4, 25, 11, 19, 12, 21, 26, 3, 28 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 22, 7, 10, 27, 11, 9, 13, 25, 16, 22, 28, 24, 27, 5, 7, 24 }));
             if (HasEntry(16) == true)
             {
                 xml.Append(slider1.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 22, 24, 29, 11, 13, 13, 5, 23, 6, 2, 27, 19, 3, 12, 20, 31, 0 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 17, 22, 30, 27, 19, 20, 14, 9, 16, 23, 6, 29, 1, 30, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 24, 29, 11, 13, 13, 5, 23, 6, 2, 27, 19, 3, 12, 20, 31, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 17, 22, 30, 27, 19, 20, 14, 9, 16, 23, 6, 29, 1, 30, 0 }));
             if (HasEntry(18) == true)
             {
                 xml.Append(slider2.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 22, 6, 27, 27, 14, 14, 17, 25, 6, 2, 28, 27, 20, 7, 24 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 17, 22, 30, 27, 3, 15, 14, 9, 8, 7, 4, 25, 11, 19, 12, 21, 26, 3, 28 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 6, 27, 27, 14, 14, 17, 25, 6, 2, 28, 27, 20, 7, 24 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 17, 22, 30, 27, 3, 15, 14, 9, 8, 7, 4, 25, 11, 19, 12, 21, 26, 3, 28 }));
             if (HasEntry(20) == true)
             {
                 int profileValue = 0;
                 String profileName = "";
                 ReadEntryAt(-1, presetComboBox.SelectedIndex, out profileValue, out profileName);
                 // This element is read back by LoadProfile with a base-16 parse.
-                xml.Append(StringDecoder.Decode(new byte[] { 6, 1, 28, 0 }) + profileValue.ToString(StringDecoder.Decode(new byte[] { 11, 0 })));
+                xml.Append(ByteText.Decode(new byte[] { 6, 1, 28, 0 }) + profileValue.ToString(ByteText.Decode(new byte[] { 11, 0 })));
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 22, 6, 27, 27, 12, 13, 29, 25, 5, 0, 28, 19, 5, 14, 13, 18, 23, 8, 15, 16 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 25, 6, 10, 25, 2, 7, 12, 5, 20, 22, 28, 15, 16 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 6, 27, 27, 12, 13, 29, 25, 5, 0, 28, 19, 5, 14, 13, 18, 23, 8, 15, 16 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 25, 6, 10, 25, 2, 7, 12, 5, 20, 22, 28, 15, 16 }));
             if (HasEntry(22) == true)
             {
                 xml.Append(slider3.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 23, 4, 25, 11, 4, 8, 29, 16, 22, 18, 27, 17, 30, 0 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 19, 23, 4, 25, 11, 5, 13, 25, 3, 22, 2, 26, 11, 14, 7, 24 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 23, 4, 25, 11, 4, 8, 29, 16, 22, 18, 27, 17, 30, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 19, 23, 4, 25, 11, 5, 13, 25, 3, 22, 2, 26, 11, 14, 7, 24 }));
             // Same crossed pairing as the handlers: code 24 is stored from slider5 and code 26
             // from slider4.
             if (HasEntry(24) == true)
             {
                 xml.Append(slider5.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 14, 24, 11, 9, 13, 24, 31, 0 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 17, 6, 24, 29, 11, 5, 8, 29, 16, 22, 18, 27, 17, 30, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 14, 24, 11, 9, 13, 24, 31, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 17, 6, 24, 29, 11, 5, 8, 29, 16, 22, 18, 27, 17, 30, 0 }));
             if (HasEntry(26) == true)
             {
                 xml.Append(slider4.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 22, 4, 27, 3, 21, 12, 21, 3, 22, 2, 26, 11, 14, 7, 24 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 25, 6, 10, 25, 2, 2, 13, 17, 16, 22, 6, 26, 26, 12, 12, 21, 27, 6, 10, 27, 1, 30, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 4, 27, 3, 21, 12, 21, 3, 22, 2, 26, 11, 14, 7, 24 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 25, 6, 10, 25, 2, 2, 13, 17, 16, 22, 6, 26, 26, 12, 12, 21, 27, 6, 10, 27, 1, 30, 0 }));
             if (HasEntry(108) == true)
             {
                 xml.Append(slider6.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 23, 4, 25, 11, 4, 8, 9, 22, 6, 2, 24, 27, 11, 9, 17, 18, 23, 12, 25, 11, 12, 7, 24 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 19, 23, 4, 25, 11, 5, 13, 25, 1, 6, 24, 24, 11, 3, 13, 13, 6, 6, 10, 29, 19, 5, 13, 16, 31, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 23, 4, 25, 11, 4, 8, 9, 22, 6, 2, 24, 27, 11, 9, 17, 18, 23, 12, 25, 11, 12, 7, 24 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 19, 23, 4, 25, 11, 5, 13, 25, 1, 6, 24, 24, 11, 3, 13, 13, 6, 6, 10, 29, 19, 5, 13, 16, 31, 0 }));
             if (HasEntry(110) == true)
             {
                 xml.Append(slider7.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 4, 27, 3, 1, 12, 13, 21, 20, 24, 25, 11, 22, 12, 21, 22, 3, 28 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 17, 17, 6, 24, 29, 11, 5, 8, 9, 22, 6, 2, 24, 27, 11, 9, 17, 18, 23, 12, 25, 11, 12, 7, 24 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 4, 27, 3, 1, 12, 13, 21, 20, 24, 25, 11, 22, 12, 21, 22, 3, 28 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 17, 17, 6, 24, 29, 11, 5, 8, 9, 22, 6, 2, 24, 27, 11, 9, 17, 18, 23, 12, 25, 11, 12, 7, 24 }));
             if (HasEntry(112) == true)
             {
                 xml.Append(slider8.Value.ToString());
             }
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 22, 4, 27, 3, 21, 12, 21, 1, 6, 24, 24, 11, 3, 13, 13, 6, 6, 10, 29, 19, 5, 13, 16, 31, 0 }));
-            xml.Append(StringDecoder.Decode(new byte[] { 7, 16, 23, 23, 0, 28, 19, 5, 14, 13, 18, 23, 8, 15, 16 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 4, 27, 3, 21, 12, 21, 1, 6, 24, 24, 11, 3, 13, 13, 6, 6, 10, 29, 19, 5, 13, 16, 31, 0 }));
+            xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 23, 0, 28, 19, 5, 14, 13, 18, 23, 8, 15, 16 }));
             // Parsing the assembled text before saving means text that is not well-formed throws
             // before any file is written.
             XmlDocument document = new XmlDocument();
@@ -627,7 +627,7 @@ namespace App.Interop
         }
         private void LoadProfile(string name)
         {
-            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName + StringDecoder.Decode(new byte[] { 11, 17, 8, 7, 4, 25, 11, 19, 12, 21, 26, 7, 6, 23, 0 }) + name + StringDecoder.Decode(new byte[] { 5, 25, 18, 22, 26, 28, 0 }));
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName + ByteText.Decode(new byte[] { 11, 17, 8, 7, 4, 25, 11, 19, 12, 21, 26, 7, 6, 23, 0 }) + name + ByteText.Decode(new byte[] { 5, 25, 18, 22, 26, 28, 0 }));
             XmlDocument document = new XmlDocument();
             // With no resolver, loading the file does not fetch external entities or DTDs.
             document.XmlResolver = null;
@@ -644,7 +644,7 @@ namespace App.Interop
                 document.Load(path);
                 if (HasEntry(16) == true)
                 {
-                    node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 24, 29, 11, 13, 13, 5, 23, 6, 2, 27, 19, 3, 12, 20 }));
+                    node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 24, 29, 11, 13, 13, 5, 23, 6, 2, 27, 19, 3, 12, 20 }));
                     if (node != null)
                     {
                         if (node.InnerText != "")
@@ -663,7 +663,7 @@ namespace App.Interop
                 }
                 if (HasEntry(18) == true)
                 {
-                    node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 6, 27, 27, 14, 14, 17, 25, 6, 2, 28, 27, 20, 0 }));
+                    node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 6, 27, 27, 14, 14, 17, 25, 6, 2, 28, 27, 20, 0 }));
                     if (node != null)
                     {
                         if (node.InnerText != "")
@@ -679,7 +679,7 @@ namespace App.Interop
                 }
                 if (HasEntry(20) == true)
                 {
-                    node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 6, 27, 27, 12, 13, 29, 25, 5, 0, 28, 19, 5, 14, 13, 18, 23, 8 }));
+                    node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 6, 27, 27, 12, 13, 29, 25, 5, 0, 28, 19, 5, 14, 13, 18, 23, 8 }));
                     if (node != null)
                     {
                         if (node.InnerText != "")
@@ -695,7 +695,7 @@ namespace App.Interop
                             // writes code 20 and reloads the marker-dependent sliders. If the
                             // value is not found, FindItemIndex gives index 0 and an empty name.
                             presetComboBox.SelectedIndex = itemIndex;
-                            if (itemName.Contains(StringDecoder.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
+                            if (itemName.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
                             {
                                 customPolicy = true;
                             }
@@ -708,7 +708,7 @@ namespace App.Interop
                 {
                     if (HasEntry(22) == true)
                     {
-                        node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 23, 4, 25, 11, 4, 8, 29, 16, 22, 18, 27, 16 }));
+                        node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 23, 4, 25, 11, 4, 8, 29, 16, 22, 18, 27, 16 }));
                         if (node != null)
                         {
                             if (node.InnerText != "")
@@ -724,7 +724,7 @@ namespace App.Interop
                     }
                     if (HasEntry(24) == true)
                     {
-                        node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 14, 24, 11, 9, 13, 24 }));
+                        node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 14, 24, 11, 9, 13, 24 }));
                         if (node != null)
                         {
                             if (node.InnerText != "")
@@ -742,7 +742,7 @@ namespace App.Interop
                     }
                     if (HasEntry(26) == true)
                     {
-                        node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 4, 27, 3, 21, 12, 21, 3, 22, 2, 26, 11, 14, 0 }));
+                        node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 4, 27, 3, 21, 12, 21, 3, 22, 2, 26, 11, 14, 0 }));
                         if (node != null)
                         {
                             if (node.InnerText != "")
@@ -759,7 +759,7 @@ namespace App.Interop
                 }
                 if (HasEntry(108) == true)
                 {
-                    node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 23, 4, 25, 11, 4, 8, 9, 22, 6, 2, 24, 27, 11, 9, 17, 18, 23, 12, 25, 11, 12, 0 }));
+                    node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 23, 4, 25, 11, 4, 8, 9, 22, 6, 2, 24, 27, 11, 9, 17, 18, 23, 12, 25, 11, 12, 0 }));
                     if (node != null)
                     {
                         if (node.InnerText != "")
@@ -775,7 +775,7 @@ namespace App.Interop
                 }
                 if (HasEntry(110) == true)
                 {
-                    node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 4, 27, 3, 1, 12, 13, 21, 20, 24, 25, 11, 22, 12, 21, 22, 0 }));
+                    node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 14, 28, 19, 5, 12, 21, 23, 4, 4, 27, 3, 1, 12, 13, 21, 20, 24, 25, 11, 22, 12, 21, 22, 0 }));
                     if (node != null)
                     {
                         if (node.InnerText != "")
@@ -791,7 +791,7 @@ namespace App.Interop
                 }
                 if (HasEntry(112) == true)
                 {
-                    node = document.SelectSingleNode(StringDecoder.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 4, 27, 3, 21, 12, 21, 1, 6, 24, 24, 11, 3, 13, 13, 6, 6, 10, 29, 19, 5, 13, 16 }));
+                    node = document.SelectSingleNode(ByteText.Decode(new byte[] { 14, 1, 25, 6, 10, 28, 27, 5, 14, 16, 23, 22, 4, 27, 3, 21, 12, 21, 1, 6, 24, 24, 11, 3, 13, 13, 6, 6, 10, 29, 19, 5, 13, 16 }));
                     if (node != null)
                     {
                         if (node.InnerText != "")
@@ -812,14 +812,14 @@ namespace App.Interop
             }
         }
         /// <summary>
-        /// Linear search of commandEntries[0].Entries; false when the device exposes no entry with
+        /// Linear search of commandEntries[0].Commands; false when the device exposes no entry with
         /// this code.
         /// </summary>
         private bool HasEntry(byte code)
         {
-            for (int i = 0; i < (int)commandEntries[0].Entries.Count; i++)
+            for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
             {
-                if ((byte)commandEntries[0].Entries[i].Code == code)
+                if ((byte)commandEntries[0].Commands[i].Code == code)
                 {
                     return true;
                 }
@@ -875,7 +875,7 @@ namespace App.Interop
                 }
                 else
                 {
-                    AppendLog(StringDecoder.Decode(new byte[] { 10, 13, 18, 23, 8, 20, 3, 15, 14, 29, 18, 23, 4, 19, 11, 15, 12, 17, 18, 18, 0, 25, 19, 1, 13, 5, 22, 6, 10, 25, 1, 14, 0 }));
+                    AppendLog(ByteText.Decode(new byte[] { 10, 13, 18, 23, 8, 20, 3, 15, 14, 29, 18, 23, 4, 19, 11, 15, 12, 17, 18, 18, 0, 25, 19, 1, 13, 5, 22, 6, 10, 25, 1, 14, 0 }));
                 }
             }
             catch (Exception ex)
@@ -983,7 +983,7 @@ namespace App.Interop
                 isOK = WaitForWrite(96, option);
                 if (isOK == false)
                 {
-                    AppendLog(StringDecoder.Decode(new byte[] { 10, 13, 18, 23, 8, 18, 11, 14, 14, 1, 26, 23, 8, 20, 27, 15, 14, 21, 25, 6, 6, 25, 9, 0, 12, 25, 16, 22, 18, 27, 3, 5, 12, 16, 23, 0 }));
+                    AppendLog(ByteText.Decode(new byte[] { 10, 13, 18, 23, 8, 18, 11, 14, 14, 1, 26, 23, 8, 20, 27, 15, 14, 21, 25, 6, 6, 25, 9, 0, 12, 25, 16, 22, 18, 27, 3, 5, 12, 16, 23, 0 }));
                 }
             }
             catch (Exception ex)
@@ -1021,12 +1021,12 @@ namespace App.Interop
                     currentDataCommandByte = 4;
                 }
                 isOK = WaitForWrite(currentDataCommandByte, 1);
-                // The Entries order matters. The entry with code 20 must come before 22, 24 and
+                // The Commands order matters. The entry with code 20 must come before 22, 24 and
                 // 26, because customPolicy is set only when code 20 is visited. Before that point
                 // those three are skipped.
-                for (int i = 0; i < (int)commandEntries[0].Entries.Count; i++)
+                for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
                 {
-                    switch ((byte)commandEntries[0].Entries[i].Code)
+                    switch ((byte)commandEntries[0].Commands[i].Code)
                     {
                         case 16:
                             numeric = slider1Value;
@@ -1051,7 +1051,7 @@ namespace App.Interop
                                     presetComboBox.SelectedIndexChanged -= this.OnProfileIndexChanged;
                                     presetComboBox.SelectedIndex = minValue;
                                     presetComboBox.SelectedIndexChanged += this.OnProfileIndexChanged;
-                                    if (name.Contains(StringDecoder.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
+                                    if (name.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
                                     {
                                         customPolicy = true;
                                     }
@@ -1107,7 +1107,7 @@ namespace App.Interop
                     }
                     if (track != null)
                     {
-                        isOK = WaitForValue((byte)commandEntries[0].Entries[i].Code, out currentDataCommandValue, out minValue);
+                        isOK = WaitForValue((byte)commandEntries[0].Commands[i].Code, out currentDataCommandValue, out minValue);
                         if (isOK == true)
                         {
                             numeric.Enabled = true;
