@@ -368,8 +368,8 @@ namespace App.Interop
                                     // above. Two separate collections are needed because adding a
                                     // ToolStripItem to another ToolStrip removes it from the one
                                     // it was on.
-                                    HistoryMenu.Items.Add ( ( ToolStripItem ) menuItems[input] );
-                                    extraMenu2.Items.Add ( ( ToolStripItem ) subMenuItems[input] );
+                                    HistoryMenu.Items.Add ( menuItems[input] );
+                                    extraMenu2.Items.Add ( subMenuItems[input] );
                                 }
                             }
                             break;

@@ -43,9 +43,9 @@ namespace App.Interop
                         // success is reused: it now means "address is already a known entry", so
                         // only unknown addresses reach the report.
                         success = false;
-                        for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
+                        for (int i = 0; i < commandEntries[0].Commands.Count; i++)
                         {
-                            if ((byte)commandEntries[0].Commands[i].Code == address)
+                            if (commandEntries[0].Commands[i].Code == address)
                             {
                                 success = true;
                                 break;
@@ -90,7 +90,7 @@ namespace App.Interop
         private bool IsAboveLimit(long elapsed)
         {
             bool result = false;
-            if ((int)selectedIndex > 0)
+            if (selectedIndex > 0)
             {
                 if (elapsed > 10000)
                 {
@@ -124,9 +124,9 @@ namespace App.Interop
         protected override void WndProc(ref Message msg)
         {
             int message = msg.Msg;
-            if (message != 126)
+            if (message != displayChangeMessage)
             {
-                if (message == 32768)
+                if (message == hotkeyMessage)
                 {
                     HandleHotkey((Keys)msg.WParam.ToInt32(), (ControlCode)msg.LParam.ToInt32());
                 }
@@ -151,9 +151,9 @@ namespace App.Interop
                     NumericUpDown numeric = null;
                     TrackBar track = null;
                     Int32 minValue = 0;
-                    for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
+                    for (int i = 0; i < commandEntries[0].Commands.Count; i++)
                     {
-                        switch ((byte)commandEntries[0].Commands[i].Code)
+                        switch (commandEntries[0].Commands[i].Code)
                         {
                             // Code 24 pairs slider4Value with slider5, and code 26 pairs
                             // slider5Value with slider4. NumericValueChanged, TrackValueChanged,
@@ -173,7 +173,7 @@ namespace App.Interop
                         }
                         if (track != null)
                         {
-                            isOK = WaitForValue((byte)commandEntries[0].Commands[i].Code, out profileValue, out minValue);
+                            isOK = WaitForValue(commandEntries[0].Commands[i].Code, out profileValue, out minValue);
                             if (isOK == true)
                             {
                                 numeric.Enabled = true;
@@ -387,16 +387,16 @@ namespace App.Interop
             name = "";
             if (entryIndex == -1)
             {
-                for (int k = 0; k < (int)commandEntries[0].Commands.Count; k++)
+                for (int k = 0; k < commandEntries[0].Commands.Count; k++)
                 {
-                    if ((byte)commandEntries[0].Commands[k].Code == 20)
+                    if (commandEntries[0].Commands[k].Code == 20)
                     {
                         entryIndex = k;
                         break;
                     }
                 }
             }
-            for (int k = 0; k < (int)commandEntries[0].Commands[entryIndex].Values.Count; k++)
+            for (int k = 0; k < commandEntries[0].Commands[entryIndex].Values.Count; k++)
             {
                 if (commandEntries[0].Commands[entryIndex].Values[k] == value)
                 {
@@ -414,9 +414,9 @@ namespace App.Interop
         {
             if (entryIndex == -1)
             {
-                for (int k = 0; k < (int)commandEntries[0].Commands.Count; k++)
+                for (int k = 0; k < commandEntries[0].Commands.Count; k++)
                 {
-                    if ((byte)commandEntries[0].Commands[k].Code == 20)
+                    if (commandEntries[0].Commands[k].Code == 20)
                     {
                         entryIndex = k;
                         break;
@@ -448,7 +448,7 @@ namespace App.Interop
             // Removes items from the end down to index 2, so the first two CaptionMenu entries
             // stay and only profile items are dropped. Each item is unhooked and disposed before
             // the list is rebuilt.
-            for (int i = CaptionMenu.Items.Count - 1 - 2 + 2; i >= 2; i--)
+            for (int i = CaptionMenu.Items.Count - 1; i >= 2; i--)
             {
                 ToolStripItem k = CaptionMenu.Items[i];
                 k.Click -= OnProfileMenuClick;
@@ -456,7 +456,7 @@ namespace App.Interop
                 k.Dispose();
             }
             // extraMenu holds only profile items, so it is emptied completely.
-            for (int i = extraMenu.Items.Count - 1 - 1 + 1; i >= 0; i--)
+            for (int i = extraMenu.Items.Count - 1; i >= 0; i--)
             {
                 ToolStripItem k = extraMenu.Items[i];
                 k.Click -= OnProfileMenuClick;
@@ -467,11 +467,11 @@ namespace App.Interop
             // list is then rebuilt from the files on disk. A profile whose file is gone loses its
             // hotkey, and a new file gets a fresh entry.
             List<ItemInfo> savedEntries = new List<ItemInfo>();
-            for (int i = 0; i < (int)AppState.Shortcuts.Count; i++)
+            for (int i = 0; i < AppState.Shortcuts.Count; i++)
             {
-                if ((int)AppState.Shortcuts[i].Action == 64)
+                if (AppState.Shortcuts[i].Action == HotkeyAction.CustomCommand)
                 {
-                    ItemInfo entry = new ItemInfo((HotkeyAction)64);
+                    ItemInfo entry = new ItemInfo(HotkeyAction.CustomCommand);
                     entry.Key = AppState.Shortcuts[i].Key;
                     entry.Binding = AppState.Shortcuts[i].Binding;
                     entry.Command = AppState.Shortcuts[i].Command;
@@ -497,15 +497,15 @@ namespace App.Interop
                 extraItem.Text = profileName;
                 extraItem.Click += OnProfileMenuClick;
                 extraMenu.Items.Add(extraItem);
-                ItemInfo entry = new ItemInfo((HotkeyAction)64);
+                ItemInfo entry = new ItemInfo(HotkeyAction.CustomCommand);
                 entry.Command = profileName;
                 AppState.Shortcuts.Add(entry);
             }
-            for (int i = 0; i < (int)AppState.Shortcuts.Count; i++)
+            for (int i = 0; i < AppState.Shortcuts.Count; i++)
             {
-                if ((int)AppState.Shortcuts[i].Action == 64)
+                if (AppState.Shortcuts[i].Action == HotkeyAction.CustomCommand)
                 {
-                    for (int k = 0; k < (int)savedEntries.Count; k++)
+                    for (int k = 0; k < savedEntries.Count; k++)
                     {
                         // Hotkeys are restored by exact name match. Every kind-64 profile is then
                         // registered, even one that found no saved hotkey.
@@ -817,9 +817,9 @@ namespace App.Interop
         /// </summary>
         private bool HasEntry(byte code)
         {
-            for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
+            for (int i = 0; i < commandEntries[0].Commands.Count; i++)
             {
-                if ((byte)commandEntries[0].Commands[i].Code == code)
+                if (commandEntries[0].Commands[i].Code == code)
                 {
                     return true;
                 }
@@ -979,7 +979,6 @@ namespace App.Interop
             try
             {
                 bool isOK = false;
-                isOK = false;
                 isOK = WaitForWrite(96, option);
                 if (isOK == false)
                 {
@@ -1024,9 +1023,9 @@ namespace App.Interop
                 // The Commands order matters. The entry with code 20 must come before 22, 24 and
                 // 26, because customPolicy is set only when code 20 is visited. Before that point
                 // those three are skipped.
-                for (int i = 0; i < (int)commandEntries[0].Commands.Count; i++)
+                for (int i = 0; i < commandEntries[0].Commands.Count; i++)
                 {
-                    switch ((byte)commandEntries[0].Commands[i].Code)
+                    switch (commandEntries[0].Commands[i].Code)
                     {
                         case 16:
                             numeric = slider1Value;
@@ -1107,7 +1106,7 @@ namespace App.Interop
                     }
                     if (track != null)
                     {
-                        isOK = WaitForValue((byte)commandEntries[0].Commands[i].Code, out currentDataCommandValue, out minValue);
+                        isOK = WaitForValue(commandEntries[0].Commands[i].Code, out currentDataCommandValue, out minValue);
                         if (isOK == true)
                         {
                             numeric.Enabled = true;
@@ -1135,7 +1134,7 @@ namespace App.Interop
         /// </summary>
         private void ClearDirtyFlags()
         {
-            for (int i = 0; i < (int)AppState.Shortcuts.Count; i++)
+            for (int i = 0; i < AppState.Shortcuts.Count; i++)
             {
                 AppState.Shortcuts[i].IsDirty = false;
             }

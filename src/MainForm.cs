@@ -6,9 +6,9 @@ namespace App.Interop
 	{
 		private const int defaultValue = 736;
 		
-        private const int maximumValue = 32768;
+        private const int hotkeyMessage = 32768;
 		
-        private const int sliderMaximum = 126;
+        private const int displayChangeMessage = 126;
 		/// <summary>
 		/// Holds the components registered with it. It stays null if none were created, which is
 		/// why Dispose checks it first.
