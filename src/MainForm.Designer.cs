@@ -71,13 +71,13 @@ namespace App.Interop
                 new ToolStripMenuItem("Unlisted codes", null, this.OnReportMenuClick), this.aboutSeparator, this.homeMenuItem, this.forumMenuItem, this.feedbackMenuItem });
 
             // power modes 1 to 5
-            this.ActionMenu = new ContextMenuStrip(this.components);
-            this.EnglishMenuItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
-            this.FrenchMenuItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
-            this.GermanMenuItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
-            this.SpanishMenuItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
-            this.ActionMenuItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
-            this.ActionMenu.Items.AddRange(new ToolStripItem[] { this.EnglishMenuItem, this.FrenchMenuItem, this.GermanMenuItem, this.SpanishMenuItem, this.ActionMenuItem });
+            this.PowerMenu = new ContextMenuStrip(this.components);
+            this.PowerOnMenuItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
+            this.PowerStandbyMenuItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
+            this.PowerSuspendMenuItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
+            this.PowerOffMenuItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
+            this.PowerOffButtonMenuItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
+            this.PowerMenu.Items.AddRange(new ToolStripItem[] { this.PowerOnMenuItem, this.PowerStandbyMenuItem, this.PowerSuspendMenuItem, this.PowerOffMenuItem, this.PowerOffButtonMenuItem });
 
             // input sources, filled from the monitor's list
             this.HistoryMenu = new ContextMenuStrip(this.components);
@@ -88,11 +88,11 @@ namespace App.Interop
 
             // the window's own menu: power modes, inputs, profiles and the standby watch
             this.listMenu = new ContextMenuStrip(this.components);
-            this.EnglishRadioItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
-            this.FrenchRadioItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
-            this.GermanRadioItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
-            this.SpanishRadioItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
-            this.LanguageRootMenuItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
+            this.PowerOnRadioItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
+            this.PowerStandbyRadioItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
+            this.PowerSuspendRadioItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
+            this.PowerOffRadioItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
+            this.PowerOffButtonRadioItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
             this.listSeparator = new ToolStripSeparator();
             this.HistoryRootMenuItem = new ToolStripMenuItem("Input");
             this.HistoryRootMenuItem.DropDown = this.extraMenu2;
@@ -101,8 +101,8 @@ namespace App.Interop
             this.TimerEnabledMenuItem = new ToolStripMenuItem("Standby watch");
             this.TimerEnabledMenuItem.CheckOnClick = true;
             this.TimerEnabledMenuItem.CheckedChanged += (sender, e) => this.RefreshTimer.Enabled = this.TimerEnabledMenuItem.Checked;
-            this.listMenu.Items.AddRange(new ToolStripItem[] { this.EnglishRadioItem, this.FrenchRadioItem, this.GermanRadioItem, this.SpanishRadioItem,
-                this.LanguageRootMenuItem, this.listSeparator, this.HistoryRootMenuItem, profilesMenuItem, this.TimerEnabledMenuItem });
+            this.listMenu.Items.AddRange(new ToolStripItem[] { this.PowerOnRadioItem, this.PowerStandbyRadioItem, this.PowerSuspendRadioItem, this.PowerOffRadioItem,
+                this.PowerOffButtonRadioItem, this.listSeparator, this.HistoryRootMenuItem, profilesMenuItem, this.TimerEnabledMenuItem });
             this.ContextMenuStrip = this.listMenu;
 
             // settings that the settings file keeps
@@ -117,7 +117,7 @@ namespace App.Interop
             this.RefreshTimer.Tick += new System.EventHandler(this.SyncToggleState);
 
             this.LeftSlide = AddDropDownButton(0, "Profiles", this.CaptionMenu);
-            this.CenterSlide = AddDropDownButton(1, "Power", this.ActionMenu);
+            this.CenterSlide = AddDropDownButton(1, "Power", this.PowerMenu);
             this.TopSlide = AddDropDownButton(2, "Resets and links", this.MainMenu);
             this.RightSlide = AddDropDownButton(3, "Input", this.HistoryMenu);
 

@@ -265,28 +265,28 @@ namespace App.Interop
                                 switch ( commandEntries[index].Commands[i].Values[j] )
                                 {
                                     case 0x01:
-                                        EnglishMenuItem.Enabled = true;
-                                        EnglishRadioItem.Enabled = true;
+                                        PowerOnMenuItem.Enabled = true;
+                                        PowerOnRadioItem.Enabled = true;
                                         EnableAction ( HotkeyAction.PowerOn );
                                         break;
                                     case 0x02:
-                                        FrenchMenuItem.Enabled = true;
-                                        FrenchRadioItem.Enabled = true;
+                                        PowerStandbyMenuItem.Enabled = true;
+                                        PowerStandbyRadioItem.Enabled = true;
                                         EnableAction ( HotkeyAction.PowerStandby );
                                         break;
                                     case 0x03:
-                                        GermanMenuItem.Enabled = true;
-                                        GermanRadioItem.Enabled = true;
+                                        PowerSuspendMenuItem.Enabled = true;
+                                        PowerSuspendRadioItem.Enabled = true;
                                         EnableAction ( HotkeyAction.PowerSuspend );
                                         break;
                                     case 0x04:
-                                        SpanishMenuItem.Enabled = true;
-                                        SpanishRadioItem.Enabled = true;
+                                        PowerOffMenuItem.Enabled = true;
+                                        PowerOffRadioItem.Enabled = true;
                                         EnableAction ( HotkeyAction.PowerOff );
                                         break;
                                     case 0x05:
-                                        ActionMenuItem.Enabled = true;
-                                        LanguageRootMenuItem.Enabled = true;
+                                        PowerOffButtonMenuItem.Enabled = true;
+                                        PowerOffButtonRadioItem.Enabled = true;
                                         EnableAction ( HotkeyAction.PowerOffButton );
                                         break;
                                     default:
@@ -734,16 +734,16 @@ namespace App.Interop
             ShowDetailsMenuItem.Enabled = false;
             ExtraLabelMenuItem.Enabled = false;
             HelpMenuItem.Enabled = false;
-            EnglishMenuItem.Enabled = false;
-            FrenchMenuItem.Enabled = false;
-            GermanMenuItem.Enabled = false;
-            SpanishMenuItem.Enabled = false;
-            ActionMenuItem.Enabled = false;
-            EnglishRadioItem.Enabled = false;
-            FrenchRadioItem.Enabled = false;
-            GermanRadioItem.Enabled = false;
-            SpanishRadioItem.Enabled = false;
-            LanguageRootMenuItem.Enabled = false;
+            PowerOnMenuItem.Enabled = false;
+            PowerStandbyMenuItem.Enabled = false;
+            PowerSuspendMenuItem.Enabled = false;
+            PowerOffMenuItem.Enabled = false;
+            PowerOffButtonMenuItem.Enabled = false;
+            PowerOnRadioItem.Enabled = false;
+            PowerStandbyRadioItem.Enabled = false;
+            PowerSuspendRadioItem.Enabled = false;
+            PowerOffRadioItem.Enabled = false;
+            PowerOffButtonRadioItem.Enabled = false;
             HistoryMenu.Items.Clear();
             extraMenu2.Items.Clear();
             ClearDirtyFlags ();

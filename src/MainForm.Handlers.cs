@@ -833,23 +833,23 @@ namespace App.Interop
         private void OnModeButtonClick(object sender, EventArgs e)
         {
             int mode = 0;
-            if (sender == EnglishMenuItem || sender == EnglishRadioItem)
+            if (sender == PowerOnMenuItem || sender == PowerOnRadioItem)
             {
                 mode = 1;
             }
-            else if (sender == FrenchMenuItem || sender == FrenchRadioItem)
+            else if (sender == PowerStandbyMenuItem || sender == PowerStandbyRadioItem)
             {
                 mode = 2;
             }
-            else if (sender == GermanMenuItem || sender == GermanRadioItem)
+            else if (sender == PowerSuspendMenuItem || sender == PowerSuspendRadioItem)
             {
                 mode = 3;
             }
-            else if (sender == SpanishMenuItem || sender == SpanishRadioItem)
+            else if (sender == PowerOffMenuItem || sender == PowerOffRadioItem)
             {
                 mode = 4;
             }
-            else if (sender == ActionMenuItem || sender == LanguageRootMenuItem)
+            else if (sender == PowerOffButtonMenuItem || sender == PowerOffButtonRadioItem)
             {
                 mode = 5;
             }
@@ -886,11 +886,11 @@ namespace App.Interop
         /// <summary>
         /// If the device reports mode 2 without the flag that ApplyMode sets, mode 5 is written
         /// back. Any other mode clears the flag. Errors are ignored, and nothing happens while
-        /// LanguageRootMenuItem is disabled.
+        /// PowerOffButtonRadioItem is disabled.
         /// </summary>
         private void SyncToggleState(object sender, EventArgs e)
         {
-            if (LanguageRootMenuItem.Enabled == false) return;
+            if (PowerOffButtonRadioItem.Enabled == false) return;
             try
             {
                 int currentMode = 0;

@@ -99,7 +99,7 @@ namespace App.Interop
         /// </summary>
         private void RefreshActionMenus()
         {
-            CenterSlide.Enabled = EnglishMenuItem.Enabled || FrenchMenuItem.Enabled || GermanMenuItem.Enabled || SpanishMenuItem.Enabled || ActionMenuItem.Enabled;
+            CenterSlide.Enabled = PowerOnMenuItem.Enabled || PowerStandbyMenuItem.Enabled || PowerSuspendMenuItem.Enabled || PowerOffMenuItem.Enabled || PowerOffButtonMenuItem.Enabled;
         }
 
         /// <summary>

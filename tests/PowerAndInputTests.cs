@@ -14,11 +14,11 @@ namespace App.Interop.Tests
             using (MainForm form = FormAccess.Start())
             {
                 Assert.True(FormAccess.Get<DropDownButton>(form, "CenterSlide").Enabled);
-                Assert.False(FormAccess.Get<ToolStripMenuItem>(form, "GermanMenuItem").Enabled);
+                Assert.False(FormAccess.Get<ToolStripMenuItem>(form, "PowerSuspendMenuItem").Enabled);
 
-                FormAccess.Get<ToolStripMenuItem>(form, "SpanishMenuItem").PerformClick();
+                FormAccess.Get<ToolStripMenuItem>(form, "PowerOffMenuItem").PerformClick();
                 Assert.Equal(4, NativeMethods.Codes[0xD6].Current);
-                FormAccess.Get<ToolStripMenuItem>(form, "LanguageRootMenuItem").PerformClick();
+                FormAccess.Get<ToolStripMenuItem>(form, "PowerOffButtonRadioItem").PerformClick();
                 Assert.Equal(5, NativeMethods.Codes[0xD6].Current);
             }
         }
@@ -38,12 +38,12 @@ namespace App.Interop.Tests
 
                     FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = true;
                     Assert.True(FormAccess.Get<Timer>(form, "RefreshTimer").Enabled);
-                    FormAccess.Get<ToolStripMenuItem>(form, "FrenchRadioItem").PerformClick();
+                    FormAccess.Get<ToolStripMenuItem>(form, "PowerStandbyRadioItem").PerformClick();
                     FormAccess.Call(form, "SyncToggleState", null, null);
                     Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
                     FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = false;
 
-                    FormAccess.Get<ToolStripMenuItem>(form, "LanguageRootMenuItem").Enabled = false;
+                    FormAccess.Get<ToolStripMenuItem>(form, "PowerOffButtonRadioItem").Enabled = false;
                     FormAccess.Set(form, "autoRefreshPending", false);
                     FormAccess.Call(form, "SyncToggleState", null, null);
                     Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
