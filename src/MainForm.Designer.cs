@@ -80,10 +80,10 @@ namespace App.Interop
             this.PowerMenu.Items.AddRange(new ToolStripItem[] { this.PowerOnMenuItem, this.PowerStandbyMenuItem, this.PowerSuspendMenuItem, this.PowerOffMenuItem, this.PowerOffButtonMenuItem });
 
             // input sources, filled from the monitor's list
-            this.HistoryMenu = new ContextMenuStrip(this.components);
-            this.HistoryMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
-            this.extraMenu2 = new ContextMenuStrip(this.components);
-            this.extraMenu2.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
+            this.InputMenu = new ContextMenuStrip(this.components);
+            this.InputMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
+            this.inputSubMenu = new ContextMenuStrip(this.components);
+            this.inputSubMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
             this.extraMenu = new ContextMenuStrip(this.components);
 
             // the window's own menu: power modes, inputs, profiles and the standby watch
@@ -94,15 +94,15 @@ namespace App.Interop
             this.PowerOffRadioItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
             this.PowerOffButtonRadioItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
             this.listSeparator = new ToolStripSeparator();
-            this.HistoryRootMenuItem = new ToolStripMenuItem("Input");
-            this.HistoryRootMenuItem.DropDown = this.extraMenu2;
+            this.InputMenuItem = new ToolStripMenuItem("Input");
+            this.InputMenuItem.DropDown = this.inputSubMenu;
             ToolStripMenuItem profilesMenuItem = new ToolStripMenuItem("Profiles");
             profilesMenuItem.DropDown = this.extraMenu;
             this.TimerEnabledMenuItem = new ToolStripMenuItem("Standby watch");
             this.TimerEnabledMenuItem.CheckOnClick = true;
             this.TimerEnabledMenuItem.CheckedChanged += (sender, e) => this.RefreshTimer.Enabled = this.TimerEnabledMenuItem.Checked;
             this.listMenu.Items.AddRange(new ToolStripItem[] { this.PowerOnRadioItem, this.PowerStandbyRadioItem, this.PowerSuspendRadioItem, this.PowerOffRadioItem,
-                this.PowerOffButtonRadioItem, this.listSeparator, this.HistoryRootMenuItem, profilesMenuItem, this.TimerEnabledMenuItem });
+                this.PowerOffButtonRadioItem, this.listSeparator, this.InputMenuItem, profilesMenuItem, this.TimerEnabledMenuItem });
             this.ContextMenuStrip = this.listMenu;
 
             // settings that the settings file keeps
@@ -119,7 +119,7 @@ namespace App.Interop
             this.LeftSlide = AddDropDownButton(0, "Profiles", this.CaptionMenu);
             this.CenterSlide = AddDropDownButton(1, "Power", this.PowerMenu);
             this.TopSlide = AddDropDownButton(2, "Resets and links", this.MainMenu);
-            this.RightSlide = AddDropDownButton(3, "Input", this.HistoryMenu);
+            this.RightSlide = AddDropDownButton(3, "Input", this.InputMenu);
 
             this.ClientSize = new Size(524, 40 + 9 * 34 + 50);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;

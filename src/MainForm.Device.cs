@@ -368,8 +368,8 @@ namespace App.Interop
                                     // above. Two separate collections are needed because adding a
                                     // ToolStripItem to another ToolStrip removes it from the one
                                     // it was on.
-                                    HistoryMenu.Items.Add ( menuItems[input] );
-                                    extraMenu2.Items.Add ( subMenuItems[input] );
+                                    InputMenu.Items.Add ( menuItems[input] );
+                                    inputSubMenu.Items.Add ( subMenuItems[input] );
                                 }
                             }
                             break;
@@ -541,19 +541,19 @@ namespace App.Interop
             {
                 // Runs even after an exception, so these menus reflect whatever inputs were added
                 // before the failure.
-                if ( HistoryMenu.Items.Count == 0 )
+                if ( InputMenu.Items.Count == 0 )
                 {
                     RightSlide.Enabled = false;
                 } else
                 {
                     RightSlide.Enabled = true;
                 }
-                if ( extraMenu2.Items.Count == 0 )
+                if ( inputSubMenu.Items.Count == 0 )
                 {
-                    HistoryRootMenuItem.Enabled = false;
+                    InputMenuItem.Enabled = false;
                 } else
                 {
-                    HistoryRootMenuItem.Enabled = true;
+                    InputMenuItem.Enabled = true;
                 }
                 RefreshActionMenus();
             }
@@ -744,8 +744,8 @@ namespace App.Interop
             PowerSuspendRadioItem.Enabled = false;
             PowerOffRadioItem.Enabled = false;
             PowerOffButtonRadioItem.Enabled = false;
-            HistoryMenu.Items.Clear();
-            extraMenu2.Items.Clear();
+            InputMenu.Items.Clear();
+            inputSubMenu.Items.Clear();
             ClearDirtyFlags ();
             // While isUpdating, the entries are kept and only their commands are emptied.
             // ParseSlot appends to Commands, so leaving them would duplicate them.

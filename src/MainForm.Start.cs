@@ -10,7 +10,7 @@ namespace App.Interop
         private List<CommandEntry> commandEntries = new List<CommandEntry>();
         /// <summary>
         /// One menu item per input source, at the index of its device value; index 0 is unused.
-        /// menuItems go to HistoryMenu and subMenuItems to extraMenu2.
+        /// menuItems go to InputMenu and subMenuItems to inputSubMenu.
         /// </summary>
         private List<ToolStripMenuItem> menuItems = new List<ToolStripMenuItem>();
         private List<ToolStripMenuItem> subMenuItems = new List<ToolStripMenuItem>();

@@ -100,10 +100,10 @@ namespace App.Interop
 		private ToolStripMenuItem ResetMenuItem;
 		private ToolStripSeparator aboutSeparator;
 		private DropDownButton RightSlide;
-		private ContextMenuStrip HistoryMenu;
-		private ToolStripMenuItem HistoryRootMenuItem;
+		private ContextMenuStrip InputMenu;
+		private ToolStripMenuItem InputMenuItem;
 		private ToolStripSeparator resetSeparator;
-		private ContextMenuStrip extraMenu2;
+		private ContextMenuStrip inputSubMenu;
 		private ToolStripMenuItem UninstallMenuItem;
 		/// <summary>
 		/// This array has no initializer, so it is null until something in the class assigns it.

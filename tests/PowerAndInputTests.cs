@@ -65,10 +65,10 @@ namespace App.Interop.Tests
             {
                 using (MainForm form = FormAccess.Start())
                 {
-                    Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "HistoryMenu").Items.Count);
-                    Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "extraMenu2").Items.Count);
+                    Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "InputMenu").Items.Count);
+                    Assert.Equal(4, FormAccess.Get<ContextMenuStrip>(form, "inputSubMenu").Items.Count);
 
-                    FormAccess.Get<ContextMenuStrip>(form, "extraMenu2").Items[3].PerformClick();
+                    FormAccess.Get<ContextMenuStrip>(form, "inputSubMenu").Items[3].PerformClick();
                     Assert.Equal(17, NativeMethods.Codes[0x60].Current);
                 }
             }

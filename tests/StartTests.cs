@@ -19,7 +19,7 @@ namespace App.Interop.Tests
                 ComboBox presets = FormAccess.Get<ComboBox>(form, "presetComboBox");
                 Assert.Equal(NativeMethods.Codes[0x14].Values.Length, presets.Items.Count);
                 Assert.Equal(1, presets.SelectedIndex);
-                Assert.Equal(NativeMethods.Codes[0x60].Values.Length, FormAccess.Get<ContextMenuStrip>(form, "HistoryMenu").Items.Count);
+                Assert.Equal(NativeMethods.Codes[0x60].Values.Length, FormAccess.Get<ContextMenuStrip>(form, "InputMenu").Items.Count);
                 Assert.True(FormAccess.Get<DropDownButton>(form, "RightSlide").Enabled);
             }
         }
