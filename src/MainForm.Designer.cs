@@ -51,10 +51,10 @@ namespace App.Interop
             this.Controls.Add(this.presetComboBox);
 
             // profiles: two fixed items, then one item per profile file
-            this.CaptionMenu = new ContextMenuStrip(this.components);
-            this.CaptionMenuItem = new ToolStripMenuItem("Save profile...", null, this.OnProfileMenuClick);
-            this.slider1Separator = new ToolStripSeparator();
-            this.CaptionMenu.Items.AddRange(new ToolStripItem[] { this.CaptionMenuItem, this.slider1Separator });
+            this.ProfileMenu = new ContextMenuStrip(this.components);
+            this.SaveProfileMenuItem = new ToolStripMenuItem("Save profile...", null, this.OnProfileMenuClick);
+            this.profileSeparator = new ToolStripSeparator();
+            this.ProfileMenu.Items.AddRange(new ToolStripItem[] { this.SaveProfileMenuItem, this.profileSeparator });
             this.saveDialog = new SaveFileDialog();
 
             // factory resets, the codes the monitor does not list, and the web links
@@ -84,7 +84,7 @@ namespace App.Interop
             this.InputMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
             this.inputSubMenu = new ContextMenuStrip(this.components);
             this.inputSubMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
-            this.extraMenu = new ContextMenuStrip(this.components);
+            this.profileSubMenu = new ContextMenuStrip(this.components);
 
             // the window's own menu: power modes, inputs, profiles and the standby watch
             this.listMenu = new ContextMenuStrip(this.components);
@@ -97,7 +97,7 @@ namespace App.Interop
             this.InputMenuItem = new ToolStripMenuItem("Input");
             this.InputMenuItem.DropDown = this.inputSubMenu;
             ToolStripMenuItem profilesMenuItem = new ToolStripMenuItem("Profiles");
-            profilesMenuItem.DropDown = this.extraMenu;
+            profilesMenuItem.DropDown = this.profileSubMenu;
             this.TimerEnabledMenuItem = new ToolStripMenuItem("Standby watch");
             this.TimerEnabledMenuItem.CheckOnClick = true;
             this.TimerEnabledMenuItem.CheckedChanged += (sender, e) => this.RefreshTimer.Enabled = this.TimerEnabledMenuItem.Checked;
@@ -116,7 +116,7 @@ namespace App.Interop
             this.RefreshTimer.Interval = 2000;
             this.RefreshTimer.Tick += new System.EventHandler(this.SyncToggleState);
 
-            this.LeftSlide = AddDropDownButton(0, "Profiles", this.CaptionMenu);
+            this.LeftSlide = AddDropDownButton(0, "Profiles", this.ProfileMenu);
             this.CenterSlide = AddDropDownButton(1, "Power", this.PowerMenu);
             this.TopSlide = AddDropDownButton(2, "Resets and links", this.MainMenu);
             this.RightSlide = AddDropDownButton(3, "Input", this.InputMenu);

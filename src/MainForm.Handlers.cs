@@ -445,22 +445,22 @@ namespace App.Interop
                     Directory.Delete(Path.Combine(Application.StartupPath, ByteText.Decode(new byte[] { 10, 1, 25, 6, 10, 28, 27, 5, 14, 17, 25, 16 })), true);
                 }
             }
-            // Removes items from the end down to index 2, so the first two CaptionMenu entries
+            // Removes items from the end down to index 2, so the first two ProfileMenu entries
             // stay and only profile items are dropped. Each item is unhooked and disposed before
             // the list is rebuilt.
-            for (int i = CaptionMenu.Items.Count - 1; i >= 2; i--)
+            for (int i = ProfileMenu.Items.Count - 1; i >= 2; i--)
             {
-                ToolStripItem k = CaptionMenu.Items[i];
+                ToolStripItem k = ProfileMenu.Items[i];
                 k.Click -= OnProfileMenuClick;
-                CaptionMenu.Items.Remove(k);
+                ProfileMenu.Items.Remove(k);
                 k.Dispose();
             }
-            // extraMenu holds only profile items, so it is emptied completely.
-            for (int i = extraMenu.Items.Count - 1; i >= 0; i--)
+            // profileSubMenu holds only profile items, so it is emptied completely.
+            for (int i = profileSubMenu.Items.Count - 1; i >= 0; i--)
             {
-                ToolStripItem k = extraMenu.Items[i];
+                ToolStripItem k = profileSubMenu.Items[i];
                 k.Click -= OnProfileMenuClick;
-                extraMenu.Items.Remove(k);
+                profileSubMenu.Items.Remove(k);
                 k.Dispose();
             }
             // Pull every kind-64 profile out of the settings and keep its Key and Modifiers. The
@@ -489,14 +489,14 @@ namespace App.Interop
             for (int i = 0; i < profileFiles.Length; i++)
             {
                 profileName = Path.GetFileNameWithoutExtension(profileFiles[i]);
-                ToolStripMenuItem captionItem = new ToolStripMenuItem();
-                captionItem.Text = profileName;
-                captionItem.Click += OnProfileMenuClick;
-                CaptionMenu.Items.Add(captionItem);
-                ToolStripMenuItem extraItem = new ToolStripMenuItem();
-                extraItem.Text = profileName;
-                extraItem.Click += OnProfileMenuClick;
-                extraMenu.Items.Add(extraItem);
+                ToolStripMenuItem profileItem = new ToolStripMenuItem();
+                profileItem.Text = profileName;
+                profileItem.Click += OnProfileMenuClick;
+                ProfileMenu.Items.Add(profileItem);
+                ToolStripMenuItem profileSubItem = new ToolStripMenuItem();
+                profileSubItem.Text = profileName;
+                profileSubItem.Click += OnProfileMenuClick;
+                profileSubMenu.Items.Add(profileSubItem);
                 ItemInfo entry = new ItemInfo(HotkeyAction.CustomCommand);
                 entry.Command = profileName;
                 AppState.Shortcuts.Add(entry);
@@ -519,16 +519,16 @@ namespace App.Interop
                 }
             }
             // The item is added and removed at once, so the menu contents end unchanged. The slide
-            // offset is then taken from CaptionMenu.Height after the rebuild, so it follows the
+            // offset is then taken from ProfileMenu.Height after the rebuild, so it follows the
             // number of profile items.
             ToolStripMenuItem placeholder = new ToolStripMenuItem();
             placeholder.Text = "";
-            CaptionMenu.Items.Add(placeholder);
-            CaptionMenu.Items.Remove(placeholder);
-            LeftSlide.Offset = new Point(0, -CaptionMenu.Height);
+            ProfileMenu.Items.Add(placeholder);
+            ProfileMenu.Items.Remove(placeholder);
+            LeftSlide.Offset = new Point(0, -ProfileMenu.Height);
         }
         /// <summary>
-        /// CaptionMenuItem opens the save dialog. Every other item is a profile entry whose Text is
+        /// SaveProfileMenuItem opens the save dialog. Every other item is a profile entry whose Text is
         /// the profile name to load.
         /// </summary>
         private void OnProfileMenuClick(object sender, EventArgs e)
@@ -536,7 +536,7 @@ namespace App.Interop
             // Repaints pending invalid regions before a modal dialog or a run of device writes
             // holds the UI thread.
             this.Update();
-            if (sender == CaptionMenuItem)
+            if (sender == SaveProfileMenuItem)
             {
                 string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ProductName + ByteText.Decode(new byte[] { 11, 17, 8, 7, 4, 25, 11, 19, 12, 21, 26, 7, 6 }));
                 saveDialog.InitialDirectory = folder;

@@ -149,13 +149,13 @@ namespace App.Interop
         private void SetProfileHotkey(string name, Keys hotkey)
         {
             string text = hotkey == Keys.None ? null : new KeysConverter().ConvertToString(hotkey);
-            for (int i = 2; i < CaptionMenu.Items.Count; i++)
+            for (int i = 2; i < ProfileMenu.Items.Count; i++)
             {
-                if (CaptionMenu.Items[i].Text == name) ((ToolStripMenuItem)CaptionMenu.Items[i]).ShortcutKeyDisplayString = text;
+                if (ProfileMenu.Items[i].Text == name) ((ToolStripMenuItem)ProfileMenu.Items[i]).ShortcutKeyDisplayString = text;
             }
-            for (int i = 0; i < extraMenu.Items.Count; i++)
+            for (int i = 0; i < profileSubMenu.Items.Count; i++)
             {
-                if (extraMenu.Items[i].Text == name) ((ToolStripMenuItem)extraMenu.Items[i]).ShortcutKeyDisplayString = text;
+                if (profileSubMenu.Items[i].Text == name) ((ToolStripMenuItem)profileSubMenu.Items[i]).ShortcutKeyDisplayString = text;
             }
         }
 

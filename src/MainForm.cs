@@ -31,9 +31,9 @@ namespace App.Interop
 		private TrackBar slider7;
 		private Label VendorLabel;
 		private TrackBar slider8;
-		private ContextMenuStrip CaptionMenu;
-		private ToolStripMenuItem CaptionMenuItem;
-		private ToolStripSeparator slider1Separator;
+		private ContextMenuStrip ProfileMenu;
+		private ToolStripMenuItem SaveProfileMenuItem;
+		private ToolStripSeparator profileSeparator;
 		private ContextMenuStrip MainMenu;
 		private ToolStripMenuItem ChangeFolderMenuItem;
 		private ToolStripMenuItem ShowLogMenuItem;
@@ -69,7 +69,7 @@ namespace App.Interop
 		private ToolStripMenuItem PowerSuspendMenuItem;
 		private ToolStripMenuItem PowerOffMenuItem;
 		private ToolStripMenuItem ExitMenuItem;
-		private ContextMenuStrip extraMenu;
+		private ContextMenuStrip profileSubMenu;
 		private ToolStripMenuItem SettingsMenuItem;
 		private ToolStripSeparator extraSeparator;
 		private ContextMenuStrip listMenu;

@@ -28,11 +28,11 @@ namespace App.Interop.Tests
                 Assert.Equal(Keys.None, ((ItemInfo)FormAccess.Call(form, "FindCommandShortcut", "Gaming")).Key);
                 Assert.Single(AppState.Shortcuts.FindAll(s => s.Command == "Evening"));
 
-                ContextMenuStrip caption = FormAccess.Get<ContextMenuStrip>(form, "CaptionMenu");
-                ContextMenuStrip extra = FormAccess.Get<ContextMenuStrip>(form, "extraMenu");
+                ContextMenuStrip caption = FormAccess.Get<ContextMenuStrip>(form, "ProfileMenu");
+                ContextMenuStrip extra = FormAccess.Get<ContextMenuStrip>(form, "profileSubMenu");
                 Assert.Equal(2 + Directory.GetFiles(folder).Length, caption.Items.Count);
                 Assert.Equal(Directory.GetFiles(folder).Length, extra.Items.Count);
-                Assert.Same(FormAccess.Get<ToolStripMenuItem>(form, "CaptionMenuItem"), caption.Items[0]);
+                Assert.Same(FormAccess.Get<ToolStripMenuItem>(form, "SaveProfileMenuItem"), caption.Items[0]);
                 Assert.NotNull(((ToolStripMenuItem)extra.Items[Array.IndexOf(Directory.GetFiles(folder), Path.Combine(folder, "Evening.xml"))]).ShortcutKeyDisplayString);
             }
         }
