@@ -47,7 +47,7 @@ namespace App.Interop
             this.presetComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             this.presetComboBox.Location = new Point(150, 40 + 8 * 34);
             this.presetComboBox.Size = new Size(280, 24);
-            this.presetComboBox.SelectedIndexChanged += new System.EventHandler(this.OnProfileIndexChanged);
+            this.presetComboBox.SelectedIndexChanged += new System.EventHandler(this.OnPresetIndexChanged);
             this.Controls.Add(this.presetComboBox);
 
             // profiles: two fixed items, then one item per profile file
@@ -59,15 +59,15 @@ namespace App.Interop
 
             // factory resets, the codes the monitor does not list, and the web links
             this.MainMenu = new ContextMenuStrip(this.components);
-            this.ShowDetailsMenuItem = new ToolStripMenuItem("Restore brightness and contrast", null, this.ApplyPreset);
-            this.ExtraLabelMenuItem = new ToolStripMenuItem("Restore colours", null, this.ApplyPreset);
-            this.HelpMenuItem = new ToolStripMenuItem("Restore factory defaults", null, this.ApplyPreset);
+            this.RestoreBrightnessMenuItem = new ToolStripMenuItem("Restore brightness and contrast", null, this.ApplyReset);
+            this.RestoreColourMenuItem = new ToolStripMenuItem("Restore colours", null, this.ApplyReset);
+            this.RestoreDefaultsMenuItem = new ToolStripMenuItem("Restore factory defaults", null, this.ApplyReset);
             this.helpSeparator = new ToolStripSeparator();
             this.aboutSeparator = new ToolStripSeparator();
             this.homeMenuItem = new ToolStripMenuItem("Home page", null, this.HandleMenuItemClick);
             this.forumMenuItem = new ToolStripMenuItem("Forum", null, this.HandleMenuItemClick);
             this.feedbackMenuItem = new ToolStripMenuItem("Feedback", null, this.HandleMenuItemClick);
-            this.MainMenu.Items.AddRange(new ToolStripItem[] { this.ShowDetailsMenuItem, this.ExtraLabelMenuItem, this.HelpMenuItem, this.helpSeparator,
+            this.MainMenu.Items.AddRange(new ToolStripItem[] { this.RestoreBrightnessMenuItem, this.RestoreColourMenuItem, this.RestoreDefaultsMenuItem, this.helpSeparator,
                 new ToolStripMenuItem("Unlisted codes", null, this.OnReportMenuClick), this.aboutSeparator, this.homeMenuItem, this.forumMenuItem, this.feedbackMenuItem });
 
             // power modes 1 to 5

@@ -223,22 +223,22 @@ namespace App.Interop
                     if ( AppState.CurrentLanguage == Language.Alternate )
                     {
                         TitleLabel.Text = ByteText.Decode ( new byte[]{28, 26, 12, 8, 29, 24, 28, 2, 17, 15, 17, 24, 3, 5, 15, 15, 23, 18, 13, 0} );
-                        ShowDetailsMenuItem.Text = ByteText.Decode ( new byte[]{28, 26, 12, 8, 29, 24, 28, 2, 17, 15, 17, 24, 3, 5, 15, 15, 23, 18, 7, 30, 7, 0, 21, 19, 28, 14, 1, 27, 7, 24, 28, 3, 17, 3, 17, 24, 7, 10, 15, 3, 16, 10, 28, 30, 7, 0, 28, 8, 0} );
+                        RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{28, 26, 12, 8, 29, 24, 28, 2, 17, 15, 17, 24, 3, 5, 15, 15, 23, 18, 7, 30, 7, 0, 21, 19, 28, 14, 1, 27, 7, 24, 28, 3, 17, 3, 17, 24, 7, 10, 15, 3, 16, 10, 28, 30, 7, 0, 28, 8, 0} );
                     } else
                     {
                         TitleLabel.Text = ByteText.Decode ( new byte[]{8, 9, 25, 6, 18, 25, 27, 8, 14, 17, 23, 6, 10, 28, 27, 19, 7, 8} );
-                        ShowDetailsMenuItem.Text = ByteText.Decode ( new byte[]{8, 9, 25, 6, 18, 25, 27, 8, 14, 17, 23, 6, 10, 28, 27, 19, 4, 0, 23, 18, 0, 16, 27, 15, 13, 25, 26, 7, 4, 24, 11, 19, 14, 16} );
+                        RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{8, 9, 25, 6, 18, 25, 27, 8, 14, 17, 23, 6, 10, 28, 27, 19, 4, 0, 23, 18, 0, 16, 27, 15, 13, 25, 26, 7, 4, 24, 11, 19, 14, 16} );
                     }
                 } else
                 {
                     if ( AppState.CurrentLanguage == Language.Alternate )
                     {
                         TitleLabel.Text = ByteText.Decode ( new byte[]{29, 2, 30, 9, 27, 25, 13, 26, 20, 27, 23, 27, 25, 6, 16} );
-                        ShowDetailsMenuItem.Text = ByteText.Decode ( new byte[]{29, 2, 30, 9, 27, 25, 13, 26, 20, 27, 23, 27, 25, 3, 31, 3, 16, 10, 25, 30, 7, 0, 29, 19, 28, 14, 1, 24, 17, 24, 28, 3, 21, 7, 17, 24, 5, 14, 15, 3, 16, 14, 4, 0} );
+                        RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{29, 2, 30, 9, 27, 25, 13, 26, 20, 27, 23, 27, 25, 3, 31, 3, 16, 10, 25, 30, 7, 0, 29, 19, 28, 14, 1, 24, 17, 24, 28, 3, 21, 7, 17, 24, 5, 14, 15, 3, 16, 14, 4, 0} );
                     } else
                     {
                         TitleLabel.Text = ByteText.Decode ( new byte[]{9, 17, 26, 22, 26, 26, 11, 14, 12, 5, 23, 6, 6, 25, 9, 26, 0} );
-                        ShowDetailsMenuItem.Text = ByteText.Decode ( new byte[]{9, 17, 26, 22, 26, 26, 11, 14, 12, 5, 23, 6, 6, 25, 9, 0, 5, 28, 16, 4, 6, 27, 27, 14, 14, 17, 25, 6, 2, 28, 27, 20, 0} );
+                        RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{9, 17, 26, 22, 26, 26, 11, 14, 12, 5, 23, 6, 6, 25, 9, 0, 5, 28, 16, 4, 6, 27, 27, 14, 14, 17, 25, 6, 2, 28, 27, 20, 0} );
                     }
                 }
 
@@ -249,13 +249,13 @@ namespace App.Interop
                     switch ( commandEntries[index].Commands[i].Code )
                     {
                         case 0x04:
-                            HelpMenuItem.Enabled = true;
+                            RestoreDefaultsMenuItem.Enabled = true;
                             break;
                         case 0x05:
-                            ShowDetailsMenuItem.Enabled = true;
+                            RestoreBrightnessMenuItem.Enabled = true;
                             break;
                         case 0x08:
-                            ExtraLabelMenuItem.Enabled = true;
+                            RestoreColourMenuItem.Enabled = true;
                             break;
                         // Only values 1 to 5 enable anything; other values in this list are
                         // ignored.
@@ -435,9 +435,9 @@ namespace App.Interop
                                 FindItemIndex ( i, value, out size, out label_value );
                                 // The handler is detached while SelectedItem is set from the
                                 // device, so this selection is not handled as a user choice.
-                                presetComboBox.SelectedIndexChanged -= OnProfileIndexChanged;
+                                presetComboBox.SelectedIndexChanged -= OnPresetIndexChanged;
                                 presetComboBox.SelectedItem = label_value;
-                                presetComboBox.SelectedIndexChanged += OnProfileIndexChanged;
+                                presetComboBox.SelectedIndexChanged += OnPresetIndexChanged;
                                 // Setting user_preset here is what lets codes 22, 24 and 26 bind a
                                 // slider later. If the capability string lists those codes before
                                 // 0x14, they are reached with user_preset still false and their
@@ -698,10 +698,10 @@ namespace App.Interop
             slider2.Enabled = false;
             slider2.ValueChanged += TrackValueChanged;
 
-            presetComboBox.SelectedIndexChanged -= OnProfileIndexChanged;
+            presetComboBox.SelectedIndexChanged -= OnPresetIndexChanged;
             presetComboBox.Items.Clear();
             presetComboBox.Enabled = false;
-            presetComboBox.SelectedIndexChanged += OnProfileIndexChanged;
+            presetComboBox.SelectedIndexChanged += OnPresetIndexChanged;
             ResetSliders();
 
             slider6Value.ValueChanged -= NumericValueChanged;
@@ -731,9 +731,9 @@ namespace App.Interop
             slider8.Enabled = false;
             slider8.ValueChanged += TrackValueChanged;
 
-            ShowDetailsMenuItem.Enabled = false;
-            ExtraLabelMenuItem.Enabled = false;
-            HelpMenuItem.Enabled = false;
+            RestoreBrightnessMenuItem.Enabled = false;
+            RestoreColourMenuItem.Enabled = false;
+            RestoreDefaultsMenuItem.Enabled = false;
             PowerOnMenuItem.Enabled = false;
             PowerStandbyMenuItem.Enabled = false;
             PowerSuspendMenuItem.Enabled = false;

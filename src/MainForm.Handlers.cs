@@ -133,19 +133,19 @@ namespace App.Interop
             }
             base.WndProc(ref msg);
         }
-        private void OnProfileIndexChanged(object sender, EventArgs e)
+        private void OnPresetIndexChanged(object sender, EventArgs e)
         {
-            String profileName = "";
-            int profileValue = 0;
+            String presetName = "";
+            int value = 0;
             try
             {
                 // Writes the chosen preset to code 20 first. Only then are the dependent values
                 // read back, so they reflect the new preset.
-                ReadEntryAt(-1, presetComboBox.SelectedIndex, out profileValue, out profileName);
-                WaitForWrite(20, profileValue);
+                ReadEntryAt(-1, presetComboBox.SelectedIndex, out value, out presetName);
+                WaitForWrite(20, value);
                 // A preset whose name contains the marker enables codes 22, 24 and 26 and loads
                 // their current device values. Any other preset zeroes and disables them.
-                if (profileName.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
+                if (presetName.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
                 {
                     bool isOK = false;
                     NumericUpDown numeric = null;
@@ -173,18 +173,18 @@ namespace App.Interop
                         }
                         if (track != null)
                         {
-                            isOK = WaitForValue(commandEntries[0].Commands[i].Code, out profileValue, out minValue);
+                            isOK = WaitForValue(commandEntries[0].Commands[i].Code, out value, out minValue);
                             if (isOK == true)
                             {
                                 numeric.Enabled = true;
                                 // The handlers are detached while values are pushed in from the
                                 // device, so the update is not written straight back.
                                 numeric.ValueChanged -= NumericValueChanged;
-                                numeric.Value = profileValue;
+                                numeric.Value = value;
                                 numeric.ValueChanged += NumericValueChanged;
                                 track.Enabled = true;
                                 track.ValueChanged -= TrackValueChanged;
-                                track.Value = profileValue;
+                                track.Value = value;
                                 track.ValueChanged += TrackValueChanged;
                             }
                             // Reset so an entry whose code is not 22, 24 or 26 is skipped instead
@@ -573,11 +573,11 @@ namespace App.Interop
             xml.Append(ByteText.Decode(new byte[] { 7, 17, 17, 22, 30, 27, 3, 15, 14, 9, 8, 7, 4, 25, 11, 19, 12, 21, 26, 3, 28 }));
             if (HasEntry(20) == true)
             {
-                int profileValue = 0;
-                String profileName = "";
-                ReadEntryAt(-1, presetComboBox.SelectedIndex, out profileValue, out profileName);
+                int presetValue = 0;
+                String presetName = "";
+                ReadEntryAt(-1, presetComboBox.SelectedIndex, out presetValue, out presetName);
                 // This element is read back by LoadProfile with a base-16 parse.
-                xml.Append(ByteText.Decode(new byte[] { 6, 1, 28, 0 }) + profileValue.ToString(ByteText.Decode(new byte[] { 11, 0 })));
+                xml.Append(ByteText.Decode(new byte[] { 6, 1, 28, 0 }) + presetValue.ToString(ByteText.Decode(new byte[] { 11, 0 })));
             }
             xml.Append(ByteText.Decode(new byte[] { 7, 16, 23, 22, 6, 27, 27, 12, 13, 29, 25, 5, 0, 28, 19, 5, 14, 13, 18, 23, 8, 15, 16 }));
             xml.Append(ByteText.Decode(new byte[] { 7, 17, 25, 6, 10, 25, 2, 7, 12, 5, 20, 22, 28, 15, 16 }));
@@ -690,8 +690,8 @@ namespace App.Interop
                             // SaveProfile writes for this element.
                             value = Convert.ToInt32(node.InnerText, 16);
                             FindItemIndex(-1, value, out itemIndex, out itemName);
-                            // Unlike in ApplyPreset, SelectedIndexChanged is not detached here. A
-                            // change of index therefore also runs OnProfileIndexChanged, which
+                            // Unlike in ApplyReset, SelectedIndexChanged is not detached here. A
+                            // change of index therefore also runs OnPresetIndexChanged, which
                             // writes code 20 and reloads the marker-dependent sliders. If the
                             // value is not found, FindItemIndex gives index 0 and an empty name.
                             presetComboBox.SelectedIndex = itemIndex;
@@ -990,7 +990,7 @@ namespace App.Interop
                 MessageBox.Show(ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
-        private void ApplyPreset(object sender, EventArgs e)
+        private void ApplyReset(object sender, EventArgs e)
         {
             // The menu is closed first so it is gone before the device calls below run.
             MainMenu.Close();
@@ -1007,15 +1007,15 @@ namespace App.Interop
                 // device into the controls. After code 5, the preset and codes 108, 110 and 112
                 // are not re-read. customPolicy stays false, so 22, 24 and 26 are not re-read
                 // either.
-                if (sender == ShowDetailsMenuItem)
+                if (sender == RestoreBrightnessMenuItem)
                 {
                     currentDataCommandByte = 5;
                 }
-                else if (sender == ExtraLabelMenuItem)
+                else if (sender == RestoreColourMenuItem)
                 {
                     currentDataCommandByte = 8;
                 }
-                else if (sender == HelpMenuItem)
+                else if (sender == RestoreDefaultsMenuItem)
                 {
                     currentDataCommandByte = 4;
                 }
@@ -1047,9 +1047,9 @@ namespace App.Interop
                                     FindItemIndex(i, currentDataCommandValue, out minValue, out name);
                                     // The handler is detached so selecting the index does not
                                     // write code 20 back to the device.
-                                    presetComboBox.SelectedIndexChanged -= this.OnProfileIndexChanged;
+                                    presetComboBox.SelectedIndexChanged -= this.OnPresetIndexChanged;
                                     presetComboBox.SelectedIndex = minValue;
-                                    presetComboBox.SelectedIndexChanged += this.OnProfileIndexChanged;
+                                    presetComboBox.SelectedIndexChanged += this.OnPresetIndexChanged;
                                     if (name.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
                                     {
                                         customPolicy = true;

@@ -81,9 +81,9 @@ namespace App.Interop
 		private ToolStripMenuItem AutoRefreshMenuItem;
 		private ToolStripSeparator listSeparator;
 		private ContextMenuStrip ToolsMenu;
-		private ToolStripMenuItem ShowDetailsMenuItem;
-		private ToolStripMenuItem ExtraLabelMenuItem;
-		private ToolStripMenuItem HelpMenuItem;
+		private ToolStripMenuItem RestoreBrightnessMenuItem;
+		private ToolStripMenuItem RestoreColourMenuItem;
+		private ToolStripMenuItem RestoreDefaultsMenuItem;
 		private ToolStripMenuItem ClearHistoryMenuItem;
 		private Button DetailsButton;
 		private ToolStripMenuItem StartupEnabledMenuItem;

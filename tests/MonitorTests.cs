@@ -49,7 +49,7 @@ namespace App.Interop.Tests
             {
                 NativeMethods.Codes[0x10].Current = 90;
 
-                FormAccess.Get<ToolStripMenuItem>(form, "HelpMenuItem").PerformClick();
+                FormAccess.Get<ToolStripMenuItem>(form, "RestoreDefaultsMenuItem").PerformClick();
                 Assert.Equal(1, NativeMethods.Codes[0x04].Current);
                 Assert.Equal(90, FormAccess.Get<NumericUpDown>(form, "slider1Value").Value);
                 Assert.Equal(90, FormAccess.Get<TrackBar>(form, "slider1").Value);
