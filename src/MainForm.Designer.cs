@@ -116,10 +116,10 @@ namespace App.Interop
             this.RefreshTimer.Interval = 2000;
             this.RefreshTimer.Tick += new System.EventHandler(this.SyncToggleState);
 
-            this.LeftSlide = AddDropDownButton(0, "Profiles", this.ProfileMenu);
-            this.CenterSlide = AddDropDownButton(1, "Power", this.PowerMenu);
-            this.TopSlide = AddDropDownButton(2, "Resets and links", this.MainMenu);
-            this.RightSlide = AddDropDownButton(3, "Input", this.InputMenu);
+            this.ProfileButton = AddDropDownButton(0, "Profiles", this.ProfileMenu);
+            this.PowerButton = AddDropDownButton(1, "Power", this.PowerMenu);
+            this.MainMenuButton = AddDropDownButton(2, "Resets and links", this.MainMenu);
+            this.InputButton = AddDropDownButton(3, "Input", this.InputMenu);
 
             this.ClientSize = new Size(524, 40 + 9 * 34 + 50);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;

@@ -543,10 +543,10 @@ namespace App.Interop
                 // before the failure.
                 if ( InputMenu.Items.Count == 0 )
                 {
-                    RightSlide.Enabled = false;
+                    InputButton.Enabled = false;
                 } else
                 {
-                    RightSlide.Enabled = true;
+                    InputButton.Enabled = true;
                 }
                 if ( inputSubMenu.Items.Count == 0 )
                 {

@@ -518,14 +518,14 @@ namespace App.Interop
                     SetProfileHotkey(AppState.Shortcuts[i].Command, GetProfileHotkey(AppState.Shortcuts[i]));
                 }
             }
-            // The item is added and removed at once, so the menu contents end unchanged. The slide
+            // The item is added and removed at once, so the menu contents end unchanged. The button
             // offset is then taken from ProfileMenu.Height after the rebuild, so it follows the
             // number of profile items.
             ToolStripMenuItem placeholder = new ToolStripMenuItem();
             placeholder.Text = "";
             ProfileMenu.Items.Add(placeholder);
             ProfileMenu.Items.Remove(placeholder);
-            LeftSlide.Offset = new Point(0, -ProfileMenu.Height);
+            ProfileButton.Offset = new Point(0, -ProfileMenu.Height);
         }
         /// <summary>
         /// SaveProfileMenuItem opens the save dialog. Every other item is a profile entry whose Text is

@@ -99,7 +99,7 @@ namespace App.Interop
         /// </summary>
         private void RefreshActionMenus()
         {
-            CenterSlide.Enabled = PowerOnMenuItem.Enabled || PowerStandbyMenuItem.Enabled || PowerSuspendMenuItem.Enabled || PowerOffMenuItem.Enabled || PowerOffButtonMenuItem.Enabled;
+            PowerButton.Enabled = PowerOnMenuItem.Enabled || PowerStandbyMenuItem.Enabled || PowerSuspendMenuItem.Enabled || PowerOffMenuItem.Enabled || PowerOffButtonMenuItem.Enabled;
         }
 
         /// <summary>

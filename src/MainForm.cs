@@ -92,14 +92,14 @@ namespace App.Interop
 		private Timer RefreshTimer;
 		private ToolStripMenuItem TimerEnabledMenuItem;
 		private ToolStripMenuItem OpenFolderMenuItem;
-		private DropDownButton LeftSlide;
-		private DropDownButton CenterSlide;
-		private DropDownButton TopSlide;
+		private DropDownButton ProfileButton;
+		private DropDownButton PowerButton;
+		private DropDownButton MainMenuButton;
 		private ToolStripMenuItem ViewHistoryMenuItem;
 		private ToolStripSeparator helpSeparator;
 		private ToolStripMenuItem ResetMenuItem;
 		private ToolStripSeparator aboutSeparator;
-		private DropDownButton RightSlide;
+		private DropDownButton InputButton;
 		private ContextMenuStrip InputMenu;
 		private ToolStripMenuItem InputMenuItem;
 		private ToolStripSeparator resetSeparator;

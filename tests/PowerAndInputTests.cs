@@ -13,7 +13,7 @@ namespace App.Interop.Tests
             NativeMethods.Codes[0xD6].Current = 1;
             using (MainForm form = FormAccess.Start())
             {
-                Assert.True(FormAccess.Get<DropDownButton>(form, "CenterSlide").Enabled);
+                Assert.True(FormAccess.Get<DropDownButton>(form, "PowerButton").Enabled);
                 Assert.False(FormAccess.Get<ToolStripMenuItem>(form, "PowerSuspendMenuItem").Enabled);
 
                 FormAccess.Get<ToolStripMenuItem>(form, "PowerOffMenuItem").PerformClick();

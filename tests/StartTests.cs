@@ -20,7 +20,7 @@ namespace App.Interop.Tests
                 Assert.Equal(NativeMethods.Codes[0x14].Values.Length, presets.Items.Count);
                 Assert.Equal(1, presets.SelectedIndex);
                 Assert.Equal(NativeMethods.Codes[0x60].Values.Length, FormAccess.Get<ContextMenuStrip>(form, "InputMenu").Items.Count);
-                Assert.True(FormAccess.Get<DropDownButton>(form, "RightSlide").Enabled);
+                Assert.True(FormAccess.Get<DropDownButton>(form, "InputButton").Enabled);
             }
         }
     }
