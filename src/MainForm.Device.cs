@@ -222,22 +222,22 @@ namespace App.Interop
                 {
                     if ( AppState.CurrentLanguage == Language.Alternate )
                     {
-                        TitleLabel.Text = ByteText.Decode ( new byte[]{28, 26, 12, 8, 29, 24, 28, 2, 17, 15, 17, 24, 3, 5, 15, 15, 23, 18, 13, 0} );
+                        BrightnessLabel.Text = ByteText.Decode ( new byte[]{28, 26, 12, 8, 29, 24, 28, 2, 17, 15, 17, 24, 3, 5, 15, 15, 23, 18, 13, 0} );
                         RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{28, 26, 12, 8, 29, 24, 28, 2, 17, 15, 17, 24, 3, 5, 15, 15, 23, 18, 7, 30, 7, 0, 21, 19, 28, 14, 1, 27, 7, 24, 28, 3, 17, 3, 17, 24, 7, 10, 15, 3, 16, 10, 28, 30, 7, 0, 28, 8, 0} );
                     } else
                     {
-                        TitleLabel.Text = ByteText.Decode ( new byte[]{8, 9, 25, 6, 18, 25, 27, 8, 14, 17, 23, 6, 10, 28, 27, 19, 7, 8} );
+                        BrightnessLabel.Text = ByteText.Decode ( new byte[]{8, 9, 25, 6, 18, 25, 27, 8, 14, 17, 23, 6, 10, 28, 27, 19, 7, 8} );
                         RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{8, 9, 25, 6, 18, 25, 27, 8, 14, 17, 23, 6, 10, 28, 27, 19, 4, 0, 23, 18, 0, 16, 27, 15, 13, 25, 26, 7, 4, 24, 11, 19, 14, 16} );
                     }
                 } else
                 {
                     if ( AppState.CurrentLanguage == Language.Alternate )
                     {
-                        TitleLabel.Text = ByteText.Decode ( new byte[]{29, 2, 30, 9, 27, 25, 13, 26, 20, 27, 23, 27, 25, 6, 16} );
+                        BrightnessLabel.Text = ByteText.Decode ( new byte[]{29, 2, 30, 9, 27, 25, 13, 26, 20, 27, 23, 27, 25, 6, 16} );
                         RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{29, 2, 30, 9, 27, 25, 13, 26, 20, 27, 23, 27, 25, 3, 31, 3, 16, 10, 25, 30, 7, 0, 29, 19, 28, 14, 1, 24, 17, 24, 28, 3, 21, 7, 17, 24, 5, 14, 15, 3, 16, 14, 4, 0} );
                     } else
                     {
-                        TitleLabel.Text = ByteText.Decode ( new byte[]{9, 17, 26, 22, 26, 26, 11, 14, 12, 5, 23, 6, 6, 25, 9, 26, 0} );
+                        BrightnessLabel.Text = ByteText.Decode ( new byte[]{9, 17, 26, 22, 26, 26, 11, 14, 12, 5, 23, 6, 6, 25, 9, 26, 0} );
                         RestoreBrightnessMenuItem.Text = ByteText.Decode ( new byte[]{9, 17, 26, 22, 26, 26, 11, 14, 12, 5, 23, 6, 6, 25, 9, 0, 5, 28, 16, 4, 6, 27, 27, 14, 14, 17, 25, 6, 2, 28, 27, 20, 0} );
                     }
                 }
