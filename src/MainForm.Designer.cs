@@ -100,7 +100,7 @@ namespace App.Interop
             profilesMenuItem.DropDown = this.profileSubMenu;
             this.TimerEnabledMenuItem = new ToolStripMenuItem("Standby watch");
             this.TimerEnabledMenuItem.CheckOnClick = true;
-            this.TimerEnabledMenuItem.CheckedChanged += (sender, e) => this.RefreshTimer.Enabled = this.TimerEnabledMenuItem.Checked;
+            this.TimerEnabledMenuItem.CheckedChanged += (sender, e) => this.StandbyTimer.Enabled = this.TimerEnabledMenuItem.Checked;
             this.listMenu.Items.AddRange(new ToolStripItem[] { this.PowerOnRadioItem, this.PowerStandbyRadioItem, this.PowerSuspendRadioItem, this.PowerOffRadioItem,
                 this.PowerOffButtonRadioItem, this.listSeparator, this.InputMenuItem, profilesMenuItem, this.TimerEnabledMenuItem });
             this.ContextMenuStrip = this.listMenu;
@@ -112,9 +112,9 @@ namespace App.Interop
             this.AutoRefreshMenuItem = new ToolStripMenuItem();
             this.ClearHistoryMenuItem = new ToolStripMenuItem();
 
-            this.RefreshTimer = new Timer(this.components);
-            this.RefreshTimer.Interval = 2000;
-            this.RefreshTimer.Tick += new System.EventHandler(this.SyncToggleState);
+            this.StandbyTimer = new Timer(this.components);
+            this.StandbyTimer.Interval = 2000;
+            this.StandbyTimer.Tick += new System.EventHandler(this.WatchStandby);
 
             this.ProfileButton = AddDropDownButton(0, "Profiles", this.ProfileMenu);
             this.PowerButton = AddDropDownButton(1, "Power", this.PowerMenu);

@@ -863,13 +863,13 @@ namespace App.Interop
                 isOK = WaitForWrite(214, mode);
                 if (isOK == true)
                 {
-                    // A successful switch to mode 2 while RefreshTimer runs is flagged.
-                    // SyncToggleState then leaves that mode in place.
+                    // A successful switch to mode 2 while StandbyTimer runs is flagged.
+                    // WatchStandby then leaves that mode in place.
                     if (mode == 2)
                     {
-                        if (RefreshTimer.Enabled == true)
+                        if (StandbyTimer.Enabled == true)
                         {
-                            autoRefreshPending = true;
+                            standbyRequested = true;
                         }
                     }
                 }
@@ -888,7 +888,7 @@ namespace App.Interop
         /// back. Any other mode clears the flag. Errors are ignored, and nothing happens while
         /// PowerOffButtonRadioItem is disabled.
         /// </summary>
-        private void SyncToggleState(object sender, EventArgs e)
+        private void WatchStandby(object sender, EventArgs e)
         {
             if (PowerOffButtonRadioItem.Enabled == false) return;
             try
@@ -900,14 +900,14 @@ namespace App.Interop
                 {
                     if (currentMode == 2)
                     {
-                        if (autoRefreshPending == false)
+                        if (standbyRequested == false)
                         {
                             isOK = WaitForWrite(214, 5);
                         }
                     }
                     else
                     {
-                        autoRefreshPending = false;
+                        standbyRequested = false;
                     }
                 }
             }

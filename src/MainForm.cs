@@ -89,7 +89,7 @@ namespace App.Interop
 		private ToolStripMenuItem StartupEnabledMenuItem;
 		private ToolStripMenuItem StartupDisabledMenuItem;
 		private ToolStripSeparator optionsSeparator;
-		private Timer RefreshTimer;
+		private Timer StandbyTimer;
 		private ToolStripMenuItem TimerEnabledMenuItem;
 		private ToolStripMenuItem OpenFolderMenuItem;
 		private DropDownButton ProfileButton;
@@ -112,7 +112,7 @@ namespace App.Interop
 		private Channel[] DeviceSlots;
 		private bool isUpdating;
 		private int selectedIndex;
-		private bool autoRefreshPending;
+		private bool standbyRequested;
 		private bool dataRemoved;
 		
         /// <summary>

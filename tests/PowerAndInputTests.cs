@@ -33,19 +33,19 @@ namespace App.Interop.Tests
                 using (MainForm form = FormAccess.Start())
                 {
                     NativeMethods.Codes[0xD6].Current = 2;
-                    FormAccess.Call(form, "SyncToggleState", null, null);
+                    FormAccess.Call(form, "WatchStandby", null, null);
                     Assert.Equal(5, NativeMethods.Codes[0xD6].Current);
 
                     FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = true;
-                    Assert.True(FormAccess.Get<Timer>(form, "RefreshTimer").Enabled);
+                    Assert.True(FormAccess.Get<Timer>(form, "StandbyTimer").Enabled);
                     FormAccess.Get<ToolStripMenuItem>(form, "PowerStandbyRadioItem").PerformClick();
-                    FormAccess.Call(form, "SyncToggleState", null, null);
+                    FormAccess.Call(form, "WatchStandby", null, null);
                     Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
                     FormAccess.Get<ToolStripMenuItem>(form, "TimerEnabledMenuItem").Checked = false;
 
                     FormAccess.Get<ToolStripMenuItem>(form, "PowerOffButtonRadioItem").Enabled = false;
-                    FormAccess.Set(form, "autoRefreshPending", false);
-                    FormAccess.Call(form, "SyncToggleState", null, null);
+                    FormAccess.Set(form, "standbyRequested", false);
+                    FormAccess.Call(form, "WatchStandby", null, null);
                     Assert.Equal(2, NativeMethods.Codes[0xD6].Current);
                 }
             }
