@@ -13,7 +13,7 @@ namespace App.Interop
 {
     /// <summary>
     /// One hotkey: the action it runs, its key and modifier keys, and for a profile's hotkey the
-    /// profile name in Command. IsDirty marks an action that the monitor supports.
+    /// profile name in Command. IsSupported marks an action that the monitor supports.
     /// </summary>
     public class ItemInfo
     {
@@ -21,7 +21,7 @@ namespace App.Interop
         public Keys Key;
         public BindingMode Binding;
         public string Command = "";
-        public bool IsDirty;
+        public bool IsSupported;
 
         public ItemInfo(HotkeyAction action)
         {

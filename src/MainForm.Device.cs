@@ -746,7 +746,7 @@ namespace App.Interop
             PowerOffButtonRadioItem.Enabled = false;
             InputMenu.Items.Clear();
             inputSubMenu.Items.Clear();
-            ClearDirtyFlags ();
+            ClearSupportedFlags ();
             // While isUpdating, the entries are kept and only their commands are emptied.
             // ParseSlot appends to Commands, so leaving them would duplicate them.
             if ( ! isUpdating )

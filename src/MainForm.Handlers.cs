@@ -1130,13 +1130,13 @@ namespace App.Interop
             }
         }
         /// <summary>
-        /// Clears IsDirty on every profile, including those with no file.
+        /// Clears IsSupported on every shortcut, profiles included.
         /// </summary>
-        private void ClearDirtyFlags()
+        private void ClearSupportedFlags()
         {
             for (int i = 0; i < AppState.Shortcuts.Count; i++)
             {
-                AppState.Shortcuts[i].IsDirty = false;
+                AppState.Shortcuts[i].IsSupported = false;
             }
         }
 

@@ -91,7 +91,7 @@ namespace App.Interop
         /// </summary>
         private void EnableAction(HotkeyAction action)
         {
-            FindShortcut(action).IsDirty = true;
+            FindShortcut(action).IsSupported = true;
         }
 
         /// <summary>
@@ -119,11 +119,11 @@ namespace App.Interop
                 {
                     LoadProfile(shortcut.Command);
                 }
-                else if (shortcut.IsDirty && shortcut.Action >= HotkeyAction.PowerOn && shortcut.Action <= HotkeyAction.PowerOffButton)
+                else if (shortcut.IsSupported && shortcut.Action >= HotkeyAction.PowerOn && shortcut.Action <= HotkeyAction.PowerOffButton)
                 {
                     ApplyMode(shortcut.Action - HotkeyAction.PowerOn + 1);
                 }
-                else if (shortcut.IsDirty && shortcut.Action >= HotkeyAction.InputVga1 && shortcut.Action <= HotkeyAction.InputHdmi2)
+                else if (shortcut.IsSupported && shortcut.Action >= HotkeyAction.InputVga1 && shortcut.Action <= HotkeyAction.InputHdmi2)
                 {
                     ApplyOption((int)MenuKind.Vga1 + (shortcut.Action - HotkeyAction.InputVga1));
                 }
