@@ -4,7 +4,7 @@ namespace App.Interop
 {
     /// <summary>
     /// One monitor, or one command of the settings file. Capabilities holds the monitor's
-    /// capability string, and ParseSlot fills Model and Commands from it.
+    /// capability string, and ParseCapabilities fills Model and Commands from it.
     /// </summary>
     public class CommandEntry
     {

@@ -11,13 +11,13 @@ namespace App.Interop
     public partial class MainForm : Form
     {
         /// <summary>
-        /// Parses the capability string of commandEntries[line] into Model and a list of
+        /// Parses the capability string of commandEntries[index] into Model and a list of
         /// CommandAction entries. It only appends to Commands and leaves clearing to ResetControls.
         /// Parsing the same entry twice without a reset would duplicate every command.
         /// </summary>
-        private void ParseSlot( int line )
+        private void ParseCapabilities( int index )
         {
-            string capabilities = commandEntries[line].Capabilities;
+            string capabilities = commandEntries[index].Capabilities;
             int paren_index_start = -1;
             int paren_index_end = 0;
             int open_count = 0;
@@ -39,7 +39,7 @@ namespace App.Interop
                                     + 6;
                 paren_index_end = capabilities.IndexOf ( ByteText.Decode ( new byte[]{5, 4} ), paren_index_start );
                 proc = capabilities.Substring ( paren_index_start, paren_index_end - paren_index_start );
-                commandEntries[line].Model = proc;
+                commandEntries[index].Model = proc;
             }
             if ( capabilities.Contains ( ByteText.Decode ( new byte[]{14, 25, 17, 23, 0, 10, 0} ) ) )
             {
@@ -121,7 +121,7 @@ namespace App.Interop
 
                         // Commands keep the order they have in the capability string, and
                         // ApplyDeviceState depends on that order.
-                        commandEntries[line].Commands.Add ( arCommand );
+                        commandEntries[index].Commands.Add ( arCommand );
                     }
                 }
             }
@@ -137,7 +137,7 @@ namespace App.Interop
             string proc = ByteText.Decode ( new byte[]{14, 25, 17, 23, 0, 10, 0} );
             int value = 0;
             int size = 0;
-            byte size_type;
+            byte code;
 
             // WaitForValue only returns after a successful read and otherwise throws once
             // IsAboveLimit reports the time is up. Each of these conditions is therefore true
@@ -145,43 +145,43 @@ namespace App.Interop
             // an exception instead of being skipped. The value and size read here are discarded.
             if ( WaitForValue ( 0x10, out value, out size ) )
             {
-                size_type = 0x10;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x10;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             if ( WaitForValue ( 0x12, out value, out size ) )
             {
-                size_type = 0x12;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x12;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             if ( WaitForValue ( 0x16, out value, out size ) )
             {
-                size_type = 0x16;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x16;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             if ( WaitForValue ( 0x18, out value, out size ) )
             {
-                size_type = 0x18;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x18;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             if ( WaitForValue ( 0x1A, out value, out size ) )
             {
-                size_type = 0x1A;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x1A;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             if ( WaitForValue ( 0x6C, out value, out size ) )
             {
-                size_type = 0x6C;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x6C;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             if ( WaitForValue ( 0x6E, out value, out size ) )
             {
-                size_type = 0x6E;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x6E;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             if ( WaitForValue ( 0x70, out value, out size ) )
             {
-                size_type = 0x70;
-                proc += size_type.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
+                code = 0x70;
+                proc += code.ToString ( ByteText.Decode ( new byte[]{11, 0} ) ) + ByteText.Decode ( new byte[]{4, 0} );
             }
             proc += ByteText.Decode ( new byte[]{5, 4} );
             return proc;
@@ -748,7 +748,7 @@ namespace App.Interop
             inputSubMenu.Items.Clear();
             ClearSupportedFlags ();
             // While isUpdating, the entries are kept and only their commands are emptied.
-            // ParseSlot appends to Commands, so leaving them would duplicate them.
+            // ParseCapabilities appends to Commands, so leaving them would duplicate them.
             if ( ! isUpdating )
             {
                 commandEntries.Clear();

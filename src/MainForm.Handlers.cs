@@ -18,9 +18,9 @@ namespace App.Interop
         /// </summary>
         private string CollectRegionReport(bool fullRange)
         {
-            global::ItemInfo deviceMode = 0;
-            IntPtr outNum = IntPtr.Zero;
-            IntPtr valueType = IntPtr.Zero;
+            global::ItemInfo codeType = 0;
+            IntPtr current = IntPtr.Zero;
+            IntPtr maximum = IntPtr.Zero;
             bool success = false;
             byte address = 0;
             StringBuilder buffer = new StringBuilder();
@@ -29,15 +29,15 @@ namespace App.Interop
                 // Two 4-byte unmanaged buffers receive the native call's two integer results,
                 // which are read back with Marshal.ReadInt32. The finally block frees both even if
                 // OpenItem throws partway through the scan.
-                outNum = Marshal.AllocCoTaskMem(4);
-                valueType = Marshal.AllocCoTaskMem(4);
+                current = Marshal.AllocCoTaskMem(4);
+                maximum = Marshal.AllocCoTaskMem(4);
                 if (!fullRange)
                 {
                     address = 224;
                 }
                 while (true)
                 {
-                    success = NativeMethods.OpenItem(DeviceSlots[0].Handle, address, out deviceMode, outNum, valueType);
+                    success = NativeMethods.OpenItem(DeviceSlots[0].Handle, address, out codeType, current, maximum);
                     if (success)
                     {
                         // success is reused: it now means "address is already a known entry", so
@@ -53,7 +53,7 @@ namespace App.Interop
                         }
                         if (!success)
                         {
-                            buffer.AppendLine(address.ToString(ByteText.Decode(new byte[] { 11, 0, 25, 0 })) + ByteText.Decode(new byte[] { 7, 8, 16, 0 }) + Marshal.ReadInt32(outNum) + ByteText.Decode(new byte[] { 5, 28 }) + Marshal.ReadInt32(valueType));
+                            buffer.AppendLine(address.ToString(ByteText.Decode(new byte[] { 11, 0, 25, 0 })) + ByteText.Decode(new byte[] { 7, 8, 16, 0 }) + Marshal.ReadInt32(current) + ByteText.Decode(new byte[] { 5, 28 }) + Marshal.ReadInt32(maximum));
                         }
                     }
                     // Stop after 255 before incrementing, because a byte at 255 wraps to 0 and the
@@ -68,15 +68,15 @@ namespace App.Interop
             }
             finally
             {
-                if (outNum != IntPtr.Zero)
+                if (current != IntPtr.Zero)
                 {
-                    Marshal.FreeCoTaskMem(outNum);
-                    outNum = IntPtr.Zero;
+                    Marshal.FreeCoTaskMem(current);
+                    current = IntPtr.Zero;
                 }
-                if (valueType != IntPtr.Zero)
+                if (maximum != IntPtr.Zero)
                 {
-                    Marshal.FreeCoTaskMem(valueType);
-                    valueType = IntPtr.Zero;
+                    Marshal.FreeCoTaskMem(maximum);
+                    maximum = IntPtr.Zero;
                 }
             }
             return buffer.ToString();
@@ -150,7 +150,7 @@ namespace App.Interop
                     bool isOK = false;
                     NumericUpDown numeric = null;
                     TrackBar track = null;
-                    Int32 minValue = 0;
+                    Int32 maximum = 0;
                     for (int i = 0; i < commandEntries[0].Commands.Count; i++)
                     {
                         switch (commandEntries[0].Commands[i].Code)
@@ -173,7 +173,7 @@ namespace App.Interop
                         }
                         if (track != null)
                         {
-                            isOK = WaitForValue(commandEntries[0].Commands[i].Code, out value, out minValue);
+                            isOK = WaitForValue(commandEntries[0].Commands[i].Code, out value, out maximum);
                             if (isOK == true)
                             {
                                 numeric.Enabled = true;
@@ -634,7 +634,7 @@ namespace App.Interop
             XmlNode node = null;
             int value = 0;
             bool written = false;
-            bool customPolicy = false;
+            bool userPreset = false;
             // Any failure stops the remaining elements, but values already written stay on the
             // device. This covers a missing file, bad XML, non-numeric text or a TrackBar value
             // out of range. Empty elements are skipped, because SaveProfile leaves an element
@@ -697,14 +697,14 @@ namespace App.Interop
                             presetComboBox.SelectedIndex = itemIndex;
                             if (itemName.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
                             {
-                                customPolicy = true;
+                                userPreset = true;
                             }
                         }
                     }
                 }
                 // Codes 22, 24 and 26 are applied only when the preset chosen above has a name
                 // containing the marker. That is why the preset element has to be handled first.
-                if (customPolicy == true)
+                if (userPreset == true)
                 {
                     if (HasEntry(22) == true)
                     {
@@ -894,8 +894,8 @@ namespace App.Interop
             try
             {
                 int currentMode = 0;
-                int minValue = 0;
-                bool isOK = WaitForValue(214, out currentMode, out minValue);
+                int maximum = 0;
+                bool isOK = WaitForValue(214, out currentMode, out maximum);
                 if (isOK == true)
                 {
                     if (currentMode == 2)
@@ -923,10 +923,10 @@ namespace App.Interop
         private void RefreshOptionChecks(object sender, System.ComponentModel.CancelEventArgs e)
         {
             int currentOption = 0;
-            int minValue = 0;
+            int maximum = 0;
             try
             {
-                if (WaitForValue(96, out currentOption, out minValue) == false) return;
+                if (WaitForValue(96, out currentOption, out maximum) == false) return;
                 for (int i = 1; i < menuItems.Count; i++)
                 {
                     if (currentOption == i)
@@ -998,14 +998,14 @@ namespace App.Interop
             bool isOK = false;
             NumericUpDown numeric = null;
             TrackBar track = null;
-            int minValue = 0;
+            int maximum = 0;
             int currentDataCommandValue = 0;
-            bool customPolicy = false;
+            bool userPreset = false;
             try
             {
                 // Sends 1 to code 5, 8 or 4, depending on the menu item, and then re-reads the
                 // device into the controls. After code 5, the preset and codes 108, 110 and 112
-                // are not re-read. customPolicy stays false, so 22, 24 and 26 are not re-read
+                // are not re-read. userPreset stays false, so 22, 24 and 26 are not re-read
                 // either.
                 if (sender == RestoreBrightnessMenuItem)
                 {
@@ -1021,7 +1021,7 @@ namespace App.Interop
                 }
                 isOK = WaitForWrite(currentDataCommandByte, 1);
                 // The Commands order matters. The entry with code 20 must come before 22, 24 and
-                // 26, because customPolicy is set only when code 20 is visited. Before that point
+                // 26, because userPreset is set only when code 20 is visited. Before that point
                 // those three are skipped.
                 for (int i = 0; i < commandEntries[0].Commands.Count; i++)
                 {
@@ -1038,21 +1038,19 @@ namespace App.Interop
                         case 20:
                             if (currentDataCommandByte != 5)
                             {
-                                isOK = WaitForValue(20, out currentDataCommandValue, out minValue);
+                                isOK = WaitForValue(20, out currentDataCommandValue, out maximum);
                                 if (isOK == true)
                                 {
                                     String name = "";
-                                    // minValue is reused here as the out index for the combo box
-                                    // position.
-                                    FindItemIndex(i, currentDataCommandValue, out minValue, out name);
+                                    FindItemIndex(i, currentDataCommandValue, out int index, out name);
                                     // The handler is detached so selecting the index does not
                                     // write code 20 back to the device.
                                     presetComboBox.SelectedIndexChanged -= this.OnPresetIndexChanged;
-                                    presetComboBox.SelectedIndex = minValue;
+                                    presetComboBox.SelectedIndex = index;
                                     presetComboBox.SelectedIndexChanged += this.OnPresetIndexChanged;
                                     if (name.Contains(ByteText.Decode(new byte[] { 10, 21, 25, 22, 10, 28, 16 })) == true)
                                     {
-                                        customPolicy = true;
+                                        userPreset = true;
                                     }
                                     else
                                     {
@@ -1062,21 +1060,21 @@ namespace App.Interop
                             }
                             break;
                         case 22:
-                            if (customPolicy == true)
+                            if (userPreset == true)
                             {
                                 numeric = slider3Value;
                                 track = slider3;
                             }
                             break;
                         case 24:
-                            if (customPolicy == true)
+                            if (userPreset == true)
                             {
                                 numeric = slider4Value;
                                 track = slider5;
                             }
                             break;
                         case 26:
-                            if (customPolicy == true)
+                            if (userPreset == true)
                             {
                                 numeric = slider5Value;
                                 track = slider4;
@@ -1106,7 +1104,7 @@ namespace App.Interop
                     }
                     if (track != null)
                     {
-                        isOK = WaitForValue(commandEntries[0].Commands[i].Code, out currentDataCommandValue, out minValue);
+                        isOK = WaitForValue(commandEntries[0].Commands[i].Code, out currentDataCommandValue, out maximum);
                         if (isOK == true)
                         {
                             numeric.Enabled = true;

@@ -58,7 +58,7 @@ namespace App.Interop
             {
                 commandEntries[0].Capabilities = BuildConfigString();
             }
-            ParseSlot(0);
+            ParseCapabilities(0);
             ApplyDeviceState(0);
         }
 

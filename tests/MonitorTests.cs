@@ -98,7 +98,7 @@ namespace App.Interop.Tests
         }
 
         [Fact]
-        public void ParseSlotReadsTheModelAndAOneValueListAndSkipsAnEmptyString()
+        public void ParseCapabilitiesReadsTheModelAndAOneValueListAndSkipsAnEmptyString()
         {
             int[] inputs = NativeMethods.Codes[0x60].Values;
             NativeMethods.Codes[0x60].Values = new[] { 17 };
@@ -113,7 +113,7 @@ namespace App.Interop.Tests
                     int count = entry.Commands.Count;
                     entry.Capabilities = "";
                     entry.Model = "kept";
-                    FormAccess.Call(form, "ParseSlot", 0);
+                    FormAccess.Call(form, "ParseCapabilities", 0);
                     Assert.Equal("kept", entry.Model);
                     Assert.Equal(count, entry.Commands.Count);
                 }
