@@ -81,9 +81,9 @@ namespace App.Interop
 
             // input sources, filled from the monitor's list
             this.InputMenu = new ContextMenuStrip(this.components);
-            this.InputMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
+            this.InputMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshInputChecks);
             this.inputSubMenu = new ContextMenuStrip(this.components);
-            this.inputSubMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshOptionChecks);
+            this.inputSubMenu.Opening += new System.ComponentModel.CancelEventHandler(this.RefreshInputChecks);
             this.profileSubMenu = new ContextMenuStrip(this.components);
 
             // the window's own menu: power modes, inputs, profiles and the standby watch

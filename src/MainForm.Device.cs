@@ -363,13 +363,13 @@ namespace App.Interop
                                 }
                                 if ( known )
                                 {
-                                    // menuItems and subMenuItems are looked up by the raw input
+                                    // inputMenuItems and inputSubMenuItems are looked up by the raw input
                                     // value, so both must hold an item for every value matched
                                     // above. Two separate collections are needed because adding a
                                     // ToolStripItem to another ToolStrip removes it from the one
                                     // it was on.
-                                    InputMenu.Items.Add ( menuItems[input] );
-                                    inputSubMenu.Items.Add ( subMenuItems[input] );
+                                    InputMenu.Items.Add ( inputMenuItems[input] );
+                                    inputSubMenu.Items.Add ( inputSubMenuItems[input] );
                                 }
                             }
                             break;

@@ -916,70 +916,70 @@ namespace App.Interop
             }
         }
         /// <summary>
-        /// Index 0 of menuItems is never checked or matched. subMenuItems must be at least as long
-        /// as menuItems. A failed read leaves the checks as they were, while an exception clears
+        /// Index 0 of inputMenuItems is never checked or matched. inputSubMenuItems must be at least as long
+        /// as inputMenuItems. A failed read leaves the checks as they were, while an exception clears
         /// them all.
         /// </summary>
-        private void RefreshOptionChecks(object sender, System.ComponentModel.CancelEventArgs e)
+        private void RefreshInputChecks(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            int currentOption = 0;
+            int currentInput = 0;
             int maximum = 0;
             try
             {
-                if (WaitForValue(96, out currentOption, out maximum) == false) return;
-                for (int i = 1; i < menuItems.Count; i++)
+                if (WaitForValue(96, out currentInput, out maximum) == false) return;
+                for (int i = 1; i < inputMenuItems.Count; i++)
                 {
-                    if (currentOption == i)
+                    if (currentInput == i)
                     {
-                        menuItems[i].Checked = true;
-                        subMenuItems[i].Checked = true;
+                        inputMenuItems[i].Checked = true;
+                        inputSubMenuItems[i].Checked = true;
                     }
                     else
                     {
-                        menuItems[i].Checked = false;
-                        subMenuItems[i].Checked = false;
+                        inputMenuItems[i].Checked = false;
+                        inputSubMenuItems[i].Checked = false;
                     }
                 }
             }
             catch
             {
-                for (int i = 1; i < menuItems.Count; i++)
+                for (int i = 1; i < inputMenuItems.Count; i++)
                 {
-                    menuItems[i].Checked = false;
-                    subMenuItems[i].Checked = false;
+                    inputMenuItems[i].Checked = false;
+                    inputSubMenuItems[i].Checked = false;
                 }
             }
         }
         /// <summary>
-        /// Matches by Text and takes the first match from index 1. With no match, option stays 0
+        /// Matches by Text and takes the first match from index 1. With no match, input stays 0
         /// and nothing is written.
         /// </summary>
-        private void OnOptionMenuClick(object sender, EventArgs e)
+        private void OnInputMenuClick(object sender, EventArgs e)
         {
             ToolStripMenuItem clickedItem = (ToolStripMenuItem)sender;
-            int option = 0;
-            for (int i = 1; i < menuItems.Count; i++)
+            int input = 0;
+            for (int i = 1; i < inputMenuItems.Count; i++)
             {
-                if (clickedItem.Text == menuItems[i].Text)
+                if (clickedItem.Text == inputMenuItems[i].Text)
                 {
-                    option = i;
+                    input = i;
                     break;
                 }
             }
-            if (option != 0)
+            if (input != 0)
             {
-                ApplyOption(option);
+                ApplyInput(input);
             }
         }
         /// <summary>
-        /// Writes the option to code 96 and logs when the device rejects it.
+        /// Writes the input to code 96 and logs when the device rejects it.
         /// </summary>
-        private void ApplyOption(int option)
+        private void ApplyInput(int input)
         {
             try
             {
                 bool isOK = false;
-                isOK = WaitForWrite(96, option);
+                isOK = WaitForWrite(96, input);
                 if (isOK == false)
                 {
                     AppendLog(ByteText.Decode(new byte[] { 10, 13, 18, 23, 8, 18, 11, 14, 14, 1, 26, 23, 8, 20, 27, 15, 14, 21, 25, 6, 6, 25, 9, 0, 12, 25, 16, 22, 18, 27, 3, 5, 12, 16, 23, 0 }));

@@ -10,10 +10,10 @@ namespace App.Interop
         private List<CommandEntry> commandEntries = new List<CommandEntry>();
         /// <summary>
         /// One menu item per input source, at the index of its device value; index 0 is unused.
-        /// menuItems go to InputMenu and subMenuItems to inputSubMenu.
+        /// inputMenuItems go to InputMenu and inputSubMenuItems to inputSubMenu.
         /// </summary>
-        private List<ToolStripMenuItem> menuItems = new List<ToolStripMenuItem>();
-        private List<ToolStripMenuItem> subMenuItems = new List<ToolStripMenuItem>();
+        private List<ToolStripMenuItem> inputMenuItems = new List<ToolStripMenuItem>();
+        private List<ToolStripMenuItem> inputSubMenuItems = new List<ToolStripMenuItem>();
 
         public MainForm()
         {
@@ -21,8 +21,8 @@ namespace App.Interop
             for (int i = 0; i <= (int)MenuKind.Hdmi2; i++)
             {
                 string text = i == 0 ? "" : ((MenuKind)i).ToString();
-                menuItems.Add(new ToolStripMenuItem(text, null, OnOptionMenuClick));
-                subMenuItems.Add(new ToolStripMenuItem(text, null, OnOptionMenuClick));
+                inputMenuItems.Add(new ToolStripMenuItem(text, null, OnInputMenuClick));
+                inputSubMenuItems.Add(new ToolStripMenuItem(text, null, OnInputMenuClick));
             }
             LoadSettings();
             ResetControls();
@@ -125,7 +125,7 @@ namespace App.Interop
                 }
                 else if (shortcut.IsSupported && shortcut.Action >= HotkeyAction.InputVga1 && shortcut.Action <= HotkeyAction.InputHdmi2)
                 {
-                    ApplyOption((int)MenuKind.Vga1 + (shortcut.Action - HotkeyAction.InputVga1));
+                    ApplyInput((int)MenuKind.Vga1 + (shortcut.Action - HotkeyAction.InputVga1));
                 }
                 return;
             }

@@ -83,15 +83,15 @@ namespace App.Interop.Tests
         {
             using (MainForm form = FormAccess.Start())
             {
-                List<ToolStripMenuItem> menuItems = FormAccess.Get<List<ToolStripMenuItem>>(form, "menuItems");
-                List<ToolStripMenuItem> subMenuItems = FormAccess.Get<List<ToolStripMenuItem>>(form, "subMenuItems");
-                menuItems[1].Checked = true;
+                List<ToolStripMenuItem> inputMenuItems = FormAccess.Get<List<ToolStripMenuItem>>(form, "inputMenuItems");
+                List<ToolStripMenuItem> inputSubMenuItems = FormAccess.Get<List<ToolStripMenuItem>>(form, "inputSubMenuItems");
+                inputMenuItems[1].Checked = true;
                 NativeMethods.Codes[0x60].Current = 3;
 
-                FormAccess.Call(form, "RefreshOptionChecks", null, new CancelEventArgs());
-                Assert.True(menuItems[3].Checked);
-                Assert.True(subMenuItems[3].Checked);
-                Assert.False(menuItems[1].Checked);
+                FormAccess.Call(form, "RefreshInputChecks", null, new CancelEventArgs());
+                Assert.True(inputMenuItems[3].Checked);
+                Assert.True(inputSubMenuItems[3].Checked);
+                Assert.False(inputMenuItems[1].Checked);
             }
         }
     }
