@@ -72,11 +72,11 @@ namespace App.Interop
 
             // power modes 1 to 5
             this.PowerMenu = new ContextMenuStrip(this.components);
-            this.PowerOnMenuItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
-            this.PowerStandbyMenuItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
-            this.PowerSuspendMenuItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
-            this.PowerOffMenuItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
-            this.PowerOffButtonMenuItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
+            this.PowerOnMenuItem = new ToolStripMenuItem("On", null, this.OnPowerModeClick);
+            this.PowerStandbyMenuItem = new ToolStripMenuItem("Standby", null, this.OnPowerModeClick);
+            this.PowerSuspendMenuItem = new ToolStripMenuItem("Suspend", null, this.OnPowerModeClick);
+            this.PowerOffMenuItem = new ToolStripMenuItem("Off", null, this.OnPowerModeClick);
+            this.PowerOffButtonMenuItem = new ToolStripMenuItem("Off (power button)", null, this.OnPowerModeClick);
             this.PowerMenu.Items.AddRange(new ToolStripItem[] { this.PowerOnMenuItem, this.PowerStandbyMenuItem, this.PowerSuspendMenuItem, this.PowerOffMenuItem, this.PowerOffButtonMenuItem });
 
             // input sources, filled from the monitor's list
@@ -88,11 +88,11 @@ namespace App.Interop
 
             // the window's own menu: power modes, inputs, profiles and the standby watch
             this.listMenu = new ContextMenuStrip(this.components);
-            this.PowerOnRadioItem = new ToolStripMenuItem("On", null, this.OnModeButtonClick);
-            this.PowerStandbyRadioItem = new ToolStripMenuItem("Standby", null, this.OnModeButtonClick);
-            this.PowerSuspendRadioItem = new ToolStripMenuItem("Suspend", null, this.OnModeButtonClick);
-            this.PowerOffRadioItem = new ToolStripMenuItem("Off", null, this.OnModeButtonClick);
-            this.PowerOffButtonRadioItem = new ToolStripMenuItem("Off (power button)", null, this.OnModeButtonClick);
+            this.PowerOnRadioItem = new ToolStripMenuItem("On", null, this.OnPowerModeClick);
+            this.PowerStandbyRadioItem = new ToolStripMenuItem("Standby", null, this.OnPowerModeClick);
+            this.PowerSuspendRadioItem = new ToolStripMenuItem("Suspend", null, this.OnPowerModeClick);
+            this.PowerOffRadioItem = new ToolStripMenuItem("Off", null, this.OnPowerModeClick);
+            this.PowerOffButtonRadioItem = new ToolStripMenuItem("Off (power button)", null, this.OnPowerModeClick);
             this.listSeparator = new ToolStripSeparator();
             this.InputMenuItem = new ToolStripMenuItem("Input");
             this.InputMenuItem.DropDown = this.inputSubMenu;

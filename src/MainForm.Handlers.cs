@@ -830,7 +830,7 @@ namespace App.Interop
         /// Both the menu item and the radio item for a choice map to the same mode. A sender
         /// matching none leaves mode at 0, which is still written.
         /// </summary>
-        private void OnModeButtonClick(object sender, EventArgs e)
+        private void OnPowerModeClick(object sender, EventArgs e)
         {
             int mode = 0;
             if (sender == PowerOnMenuItem || sender == PowerOnRadioItem)
@@ -853,9 +853,9 @@ namespace App.Interop
             {
                 mode = 5;
             }
-            ApplyMode(mode);
+            ApplyPowerMode(mode);
         }
-        private void ApplyMode(int mode)
+        private void ApplyPowerMode(int mode)
         {
             try
             {
@@ -884,7 +884,7 @@ namespace App.Interop
             }
         }
         /// <summary>
-        /// If the device reports mode 2 without the flag that ApplyMode sets, mode 5 is written
+        /// If the device reports mode 2 without the flag that ApplyPowerMode sets, mode 5 is written
         /// back. Any other mode clears the flag. Errors are ignored, and nothing happens while
         /// PowerOffButtonRadioItem is disabled.
         /// </summary>

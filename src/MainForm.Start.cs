@@ -121,7 +121,7 @@ namespace App.Interop
                 }
                 else if (shortcut.IsSupported && shortcut.Action >= HotkeyAction.PowerOn && shortcut.Action <= HotkeyAction.PowerOffButton)
                 {
-                    ApplyMode(shortcut.Action - HotkeyAction.PowerOn + 1);
+                    ApplyPowerMode(shortcut.Action - HotkeyAction.PowerOn + 1);
                 }
                 else if (shortcut.IsSupported && shortcut.Action >= HotkeyAction.InputVga1 && shortcut.Action <= HotkeyAction.InputHdmi2)
                 {
