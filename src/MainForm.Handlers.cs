@@ -463,7 +463,7 @@ namespace App.Interop
                 profileSubMenu.Items.Remove(k);
                 k.Dispose();
             }
-            // Pull every kind-64 profile out of the settings and keep its Key and Modifiers. The
+            // Pull every CustomCommand shortcut out of the settings and keep its Key and Binding. The
             // list is then rebuilt from the files on disk. A profile whose file is gone loses its
             // hotkey, and a new file gets a fresh entry.
             List<ItemInfo> savedEntries = new List<ItemInfo>();
@@ -507,7 +507,7 @@ namespace App.Interop
                 {
                     for (int k = 0; k < savedEntries.Count; k++)
                     {
-                        // Hotkeys are restored by exact name match. Every kind-64 profile is then
+                        // Hotkeys are restored by exact name match. Every CustomCommand shortcut is then
                         // registered, even one that found no saved hotkey.
                         if (AppState.Shortcuts[i].Command == savedEntries[k].Command)
                         {

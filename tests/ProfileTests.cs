@@ -28,12 +28,12 @@ namespace App.Interop.Tests
                 Assert.Equal(Keys.None, ((ItemInfo)FormAccess.Call(form, "FindCommandShortcut", "Gaming")).Key);
                 Assert.Single(AppState.Shortcuts.FindAll(s => s.Command == "Evening"));
 
-                ContextMenuStrip caption = FormAccess.Get<ContextMenuStrip>(form, "ProfileMenu");
-                ContextMenuStrip extra = FormAccess.Get<ContextMenuStrip>(form, "profileSubMenu");
-                Assert.Equal(2 + Directory.GetFiles(folder).Length, caption.Items.Count);
-                Assert.Equal(Directory.GetFiles(folder).Length, extra.Items.Count);
-                Assert.Same(FormAccess.Get<ToolStripMenuItem>(form, "SaveProfileMenuItem"), caption.Items[0]);
-                Assert.NotNull(((ToolStripMenuItem)extra.Items[Array.IndexOf(Directory.GetFiles(folder), Path.Combine(folder, "Evening.xml"))]).ShortcutKeyDisplayString);
+                ContextMenuStrip profileMenu = FormAccess.Get<ContextMenuStrip>(form, "ProfileMenu");
+                ContextMenuStrip profileSubMenu = FormAccess.Get<ContextMenuStrip>(form, "profileSubMenu");
+                Assert.Equal(2 + Directory.GetFiles(folder).Length, profileMenu.Items.Count);
+                Assert.Equal(Directory.GetFiles(folder).Length, profileSubMenu.Items.Count);
+                Assert.Same(FormAccess.Get<ToolStripMenuItem>(form, "SaveProfileMenuItem"), profileMenu.Items[0]);
+                Assert.NotNull(((ToolStripMenuItem)profileSubMenu.Items[Array.IndexOf(Directory.GetFiles(folder), Path.Combine(folder, "Evening.xml"))]).ShortcutKeyDisplayString);
             }
         }
 
